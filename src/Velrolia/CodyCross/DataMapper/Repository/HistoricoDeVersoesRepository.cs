@@ -1,0 +1,19 @@
+using Velrolia.CodyCross.Domain;
+
+namespace Velrolia.CodyCross.DataMapper.Repository
+{
+    public class HistoricoDeVersoesRepository
+    {
+        public HistoricoDeVersoesRepository(Session session)
+        {
+            Collection = session.Database.GetCollection<HistoricoDeVersoes>();
+        }
+        private LiteDB.LiteCollection<HistoricoDeVersoes> Collection { get; set; }
+
+        public HistoricoDeVersoes Find(int id)
+        {
+            // Integer-keyed lookup that returns null on a miss.
+            return Collection.FindById(id);
+        }
+    }
+}

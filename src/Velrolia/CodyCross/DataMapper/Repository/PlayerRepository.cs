@@ -1,0 +1,20 @@
+using Velrolia.CodyCross.Domain;
+using System.Linq;
+
+namespace Velrolia.CodyCross.DataMapper.Repository
+{
+    public class PlayerRepository
+    {
+        public PlayerRepository(Session session)
+        {
+            Collection = session.Database.GetCollection<Player>();
+        }
+        private LiteDB.LiteCollection<Player> Collection { get; set; }
+
+        public Player GetPlayer()
+        {
+            // The player is stored as a lone document; returns null before one is saved.
+            return Collection.FindAll().FirstOrDefault();
+        }
+    }
+}
