@@ -1,5 +1,4 @@
 using Velrolia.CodyCross.Controller.Map;
-using Velrolia.CodyCross.Clock;
 using System.Collections;
 using System.Collections.Generic;
 using UnityEngine;

@@ -84,11 +84,11 @@ namespace Velrolia.CodyCross.Controller
         /// <summary>
         /// With false the container stays active and keeps its space; only the ad is released.
         /// </summary>
-        public void DestroyBanner(bool destroyContainer)
+        public void DestroyBanner(bool animate = false)
         {
             AdService.Instance.DestroyAdForPlacementPuzzleBanner();
             DisplayState = State.HIDDEN;
-            if (!destroyContainer)
+            if (!animate)
             {
                 return;
             }

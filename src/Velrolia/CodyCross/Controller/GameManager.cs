@@ -8,7 +8,6 @@ using Velrolia.CodyCross.Util.Device;
 using Velrolia.CodyCross.Controller.Sound;
 using DG.Tweening;
 using System.Collections.Generic;
-using Velrolia.CodyCross.Service.ThirdParty.Vungle;
 using Velrolia.CodyCross.Util.Billing;
 using Velrolia.CodyCross.Controller.Modal;
 using Velrolia.CodyCross.Util.Localizable;
@@ -448,7 +447,7 @@ namespace Velrolia.CodyCross.Controller {
 		}
 
 		private void OnInternetStatusChanged(object sender, InternetService.InternetStatusChangedEventArgs args) {
-			if (args.State == InternetService.StatusType.Connected) {
+			if (args.State == InternetService.InternetState.OK) {
 				DoScheduledAPICalls ();
 			}
 		}

@@ -3,28 +3,19 @@ using UnityEngine.UI;
 using UnityEngine.SceneManagement;
 using System;
 using System.Collections.Generic;
-using Velrolia.CodyCross.Util.Audio;
-using Velrolia.CodyCross.Service.Api;
 using Velrolia.CodyCross.Service;
 using Velrolia.CodyCross.Controller.Map;
 using Velrolia.CodyCross.Controller.Home;
 using Velrolia.CodyCross.Controller.Puzzle;
-using Velrolia.CodyCross.Controller.Menu;
 using Velrolia.CodyCross.Domain;
 using Velrolia.CodyCross.Util.Localizable;
-using Velrolia.CodyCross.Controller.Modal.Alert;
 using Velrolia.CodyCross.Controller.Modal.Gdpr;
 using Velrolia.CodyCross.Util.Coroutine;
 using Velrolia.CodyCross.Controller.MotionComics;
 using Velrolia.CodyCross.Controller.Modal;
 using Velrolia.CodyCross.Util.Device;
-using Velrolia.CodyCross.Manager;
 using DG.Tweening;
 using Velrolia.CodyCross.Controller.Loading;
-using Velrolia.CodyCross.Util.Social.Attribution;
-using Velrolia.CodyCross.Controller.Modal.Form;
-using Velrolia.CodyCross.Controller.CodyPass;
-using Velrolia.CodyCross.Controller.Promos;
 
 namespace Velrolia.CodyCross.Controller
 {
@@ -347,7 +338,7 @@ namespace Velrolia.CodyCross.Controller
             GameManager.Instance.LoadScene<MotionComicsSceneData>(sceneData, LoadSceneMode.Single, false, null, PreloaderController.LoadMode.START, 0);
         }
 
-        private void GoToPuzzleScene()
+        internal static void GoToPuzzleScene()
         {
             // Assumes world 1 is stored locally and has at least one group with at least one
             // phase; the check on the first world runs before this.

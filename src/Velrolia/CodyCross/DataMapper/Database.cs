@@ -5,30 +5,33 @@ using LiteDB;
 namespace Velrolia.CodyCross.DataMapper
 {
     /// <summary>
-    /// Opens the database file on construction; the caller owns it and must dispose it.
+    /// Opens the database on construction; the caller owns it and must dispose it. The file is
+    /// shared, as Sessions open one each, some inside another or on worker threads.
     /// </summary>
     public class Database : IDisposable
     {
+        // Keeps empty strings as they are, so a loaded object has "" where it had "".
+        private static readonly BsonMapper Mapper = new BsonMapper { EmptyStringToNull = false };
+
         public Database()
         {                 
             var path = string.Format("{0}/{1}", BaseService.APLICATION_PERSISTENT_DATA_PATH, BaseService.DATABASE_NAME);
-            LiteDatabase = new LiteDB.LiteDatabase(path);
+            LiteDatabase = new LiteDB.LiteDatabase(new ConnectionString(path) { Connection = ConnectionType.Shared }, Mapper);
         }
         public LiteDB.LiteDatabase LiteDatabase { get; private set; }
-        public LiteTransaction LiteTransaction { get; private set; }
         
         /// <summary>
         /// Each type is stored in a collection named after its class name, so renaming a class
         /// leaves its old data in a collection nothing reads.
         /// </summary>
-        public LiteCollection<T> GetCollection<T>() where T:new()
+        public ILiteCollection<T> GetCollection<T>() where T:new()
         {
             return LiteDatabase.GetCollection<T>(typeof (T).Name);
         }
         
         public void Save<T>(T o) where T:new()
         {
-            LiteCollection<T> col = GetCollection<T>();
+            ILiteCollection<T> col = GetCollection<T>();
             // Upsert: Update returns false when no document has the id, and then the object is
             // inserted.
             if (!col.Update(o)) col.Insert(o);
@@ -36,13 +39,13 @@ namespace Velrolia.CodyCross.DataMapper
 
         public void DeleteAll<T>() where T : new()
         {
-            LiteCollection<T> col = GetCollection<T>();
-            col.Delete(Query.All());
+            ILiteCollection<T> col = GetCollection<T>();
+            col.DeleteAll();
         }
         
         public void Delete<T>(Guid id) where T : new()
         {
-            LiteCollection<T> col = GetCollection<T>();
+            ILiteCollection<T> col = GetCollection<T>();
             col.Delete(id);
         }
 

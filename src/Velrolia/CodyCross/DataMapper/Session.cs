@@ -56,44 +56,40 @@ namespace Velrolia.CodyCross.DataMapper
     }
 
     /// <summary>
-    /// Starts a LiteDB transaction as soon as it is constructed.
+    /// Starts a LiteDB transaction as soon as it is constructed. Until it ends, no other Session
+    /// may write on this thread: the shared file's Commit would drop that write.
     /// </summary>
     public class Transaction : IDisposable
     {
         public Transaction(Database db)
         {
-            LiteTransaction = db.LiteDatabase.BeginTrans();
+            LiteDatabase = db.LiteDatabase;
+            LiteDatabase.BeginTrans();
         }
 
-        public LiteDB.LiteTransaction LiteTransaction { get; private set; }
+        public LiteDB.LiteDatabase LiteDatabase { get; private set; }
 
         /// <summary>
         /// Is true only after Commit has succeeded, not merely once the transaction is finished.
         /// </summary>
-        public bool Complete
-        {
-            get
-            {
-                return LiteTransaction.State == LiteDB.TransactionState.Commited;
-            }
-        }
+        public bool Complete { get; private set; }
 
         public void Commit()
         {
-            LiteTransaction.Commit();
+            Complete = LiteDatabase.Commit();
         }
 
         public void Rollback()
         {
-            LiteTransaction.Rollback();
+            LiteDatabase.Rollback();
         }
 
         /// <summary>
-        /// Disposes the underlying LiteDB transaction whether or not Commit or Rollback was called.
+        /// Rolls back whatever Commit did not write, whether or not Commit or Rollback was called.
         /// </summary>
         public void Dispose()
         {
-            LiteTransaction.Dispose();
+            if (!Complete) LiteDatabase.Rollback();
         }
     }
 }

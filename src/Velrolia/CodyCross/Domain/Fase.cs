@@ -1,4 +1,3 @@
-using Velrolia.CodyCross.Domain.Interface;
 using Velrolia.MiniJSON;
 using System;
 using System.Collections.Generic;

@@ -1,5 +1,4 @@
 using System.Collections.Generic;
-using Velrolia.CodyCross.Domain.Interface;
 using Velrolia.MiniJSON;
 
 namespace Velrolia.CodyCross.Domain

@@ -1,4 +1,3 @@
-using Velrolia.CodyCross.Domain.Interface;
 using Velrolia.MiniJSON;
 using System.Collections.Generic;
 using UnityEngine;

@@ -1,4 +1,3 @@
-using Velrolia.CodyCross.Domain.Interface;
 using System;
 using System.Collections.Generic;
 using Velrolia.MiniJSON;

@@ -1,12 +1,10 @@
 using System;
 using System.Collections.Generic;
 using Velrolia.CodyCross.Domain.Interface;
-using Velrolia.CodyCross.Domain.Estados;
 using Velrolia.MiniJSON;
 using Velrolia.CodyCross.Util.Extensions;
 using System.Linq;
 using Velrolia;
-using Velrolia.CodyCross.Service.Core;
 using Velrolia.CodyCross.Service;
 using UnityEngine;
 using LiteDB;

@@ -1,4 +1,3 @@
-using Velrolia.CodyCross.Util.Extensions;
 using System;
 
 namespace Velrolia.CodyCross.Domain

@@ -4,7 +4,6 @@ using System.Collections;
 using Velrolia.CodyCross.Domain;
 using Velrolia.CodyCross.Util.Network;
 using Velrolia.CodyCross.Model;
-using Velrolia.CodyCross.Service.Interface;
 using Velrolia.CodyCross.DataMapper.Repository;
 using Velrolia.CodyCross.DataMapper;
 using Velrolia.MiniJSON;

@@ -1,6 +1,7 @@
 using System;
 using System.Collections.Generic;
 using UnityEngine;
+using Object = System.Object;
 using System.Timers;
 using Velrolia.MiniJSON;
 using Velrolia.CodyCross.Util.Network;
@@ -257,7 +258,7 @@ namespace Velrolia.CodyCross.Service
                 }
             };
 
-            if (claimSAR.Type == ScheduledClaimAdReward.ClaimRewardType.AD || claimSAR.Type == ScheduledClaimAdReward.ClaimRewardType.GOOGLER)
+            if (claimSAR.Type == ScheduledClaimAdReward.ClaimRewardType.PUZZLE_FINISH || claimSAR.Type == ScheduledClaimAdReward.ClaimRewardType.GOOGLER)
             {
                 ClaimAdReward(claimSAR.NumberOfCoins, callback);
             }
@@ -380,7 +381,7 @@ namespace Velrolia.CodyCross.Service
                 && playerDna.VeInter
                 && !playerDna.IsAssinante()
                 && (
-                    playerDna.BuyerStatus == PlayerDna.BuyerMode.NON_BUYER
+                    playerDna.BuyerStatus == PlayerDna.BuyerMode.NOT_BUYER
                     || playerDna.BuyerStatus == PlayerDna.BuyerMode.OLD_BUYER
                     || (playerDna.BuyerStatus == PlayerDna.BuyerMode.UNKNOWN && grupoABEarlyInt == 2 && numeroDoPuzzle >= 7)
                    );
@@ -409,7 +410,7 @@ namespace Velrolia.CodyCross.Service
                 && !playerDna.IsAssinante()
                 && GrupoABService.CanSeeBanner()
                 && (
-                    playerDna.BuyerStatus == PlayerDna.BuyerMode.NON_BUYER
+                    playerDna.BuyerStatus == PlayerDna.BuyerMode.NOT_BUYER
                     || playerDna.BuyerStatus == PlayerDna.BuyerMode.OLD_BUYER
                     || playerDna.BuyerStatus == PlayerDna.BuyerMode.UNKNOWN
                   );
@@ -431,7 +432,7 @@ namespace Velrolia.CodyCross.Service
 
             AdConfig.PlacementPuzzleStartAdConfig puzzleStart = config.PuzzleStart;
             PlayerDna.BuyerMode buyerStatus = playerDna.BuyerStatus;
-            return CanSeeRewarded() && puzzleStart.Active && playerDna.Googler && (buyerStatus == PlayerDna.BuyerMode.NON_BUYER || buyerStatus == PlayerDna.BuyerMode.OLD_BUYER);
+            return CanSeeRewarded() && puzzleStart.Active && playerDna.Googler && (buyerStatus == PlayerDna.BuyerMode.NOT_BUYER || buyerStatus == PlayerDna.BuyerMode.OLD_BUYER);
         }
 
         private bool CanSeePlacementPuzzleComplete()
@@ -451,7 +452,7 @@ namespace Velrolia.CodyCross.Service
             AdConfig.PlacementPuzzleCompleteAdConfig puzzleComplete = config.PuzzleComplete;
             bool placementActive = playerDna.Googler ? puzzleComplete.Googler.Active : puzzleComplete.NotGoogler.Active;
             PlayerDna.BuyerMode buyerStatus = playerDna.BuyerStatus;
-            return CanSeeRewarded() && placementActive && (buyerStatus == PlayerDna.BuyerMode.NON_BUYER || buyerStatus == PlayerDna.BuyerMode.OLD_BUYER || playerDna.VeRwd);
+            return CanSeeRewarded() && placementActive && (buyerStatus == PlayerDna.BuyerMode.NOT_BUYER || buyerStatus == PlayerDna.BuyerMode.OLD_BUYER || playerDna.VeRwd);
         }
 
         private bool CanSeePlacementDoubleDailyRwd()

@@ -4,6 +4,7 @@ using System.Linq;
 using Analytics;
 using UnityEngine;
 using UnityEngine.Purchasing;
+using Product = UnityEngine.Purchasing.Product;
 using Firebase.Analytics;
 using Fabric.Answers;
 using Fabric.Crashlytics;

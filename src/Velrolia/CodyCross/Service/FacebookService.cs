@@ -8,16 +8,12 @@ using Velrolia.CodyCross.Controller.Modal;
 using Velrolia.CodyCross.DataMapper;
 using Velrolia.CodyCross.DataMapper.Repository;
 using Velrolia.CodyCross.Domain;
-using Velrolia.CodyCross.Manager;
 using Velrolia.CodyCross.Model;
-using Velrolia.CodyCross.Util.File;
-using Velrolia.CodyCross.Util.Json;
+using Velrolia.MiniJSON;
 using Velrolia.CodyCross.Util.Localizable;
-using Velrolia.CodyCross.Util.Log;
 using Velrolia.CodyCross.Util.Network;
 
 using UnityEngine;
-using Velrolia.CodyCross.Manager.PeriodicAction;
 
 namespace Velrolia.CodyCross.Service {
     public class FacebookService {

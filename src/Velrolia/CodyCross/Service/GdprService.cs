@@ -3,10 +3,8 @@ using Velrolia.CodyCross.DataMapper;
 using Velrolia.CodyCross.DataMapper.Repository;
 using Velrolia.CodyCross.Domain;
 using Velrolia.CodyCross.Model;
-using Velrolia.CodyCross.Service.Content;
 using Velrolia.CodyCross.Util.Device;
 using Velrolia.ConsentGdpr.Plugins;
-using Velrolia.CodyCross.Util.Log;
 using UnityEngine;
 using Velrolia.CodyCross.Util.Network;
 using UniRx;
@@ -160,7 +158,7 @@ namespace Velrolia.CodyCross.Service
                             callback(false);
                         }
                     }
-                }, peripheralRetryCount: 16);
+                }, timeoutInSeconds: 16);
             });
         }
 
@@ -205,7 +203,7 @@ namespace Velrolia.CodyCross.Service
                         callback(false);
                     }
                 }
-            }, peripheralRetryCount: 16);
+            }, timeoutInSeconds: 16);
         }
 
         /// <summary>

@@ -4,7 +4,6 @@ using Velrolia.CodyCross.Domain;
 using Velrolia.CodyCross.Util.Device;
 using Velrolia.CodyCross.Util.Network;
 using Velrolia.CodyCross.Util.Time;
-using Velrolia.CodyCross.Util.Update;
 using Velrolia.MiniJSON;
 using System;
 using UnityEngine;
@@ -119,7 +118,7 @@ namespace Velrolia.CodyCross.Service
         /// </summary>
         public static void UpdateHourly()
         {
-            int timeSinceUpdate = UserDefaultsService.GetTimeSinceLastGroupABUpdate();
+            int timeSinceUpdate = UserDefaultsService.GetTimeSinceLastGroupABUpdate(REUPDATE_DELAY_SECONDS);
 
             // Re-update GrupoAB if time since last update is above 1 hour.
             if (timeSinceUpdate >= REUPDATE_DELAY_SECONDS)

@@ -2,7 +2,6 @@ using Velrolia.CodyCross.DataMapper;
 using Velrolia.CodyCross.DataMapper.Repository;
 using Velrolia.CodyCross.Domain;
 using Velrolia.CodyCross.Util.Device;
-using Velrolia.CodyCross.Util.Device.Extensions;
 using Velrolia.CodyCross.Util.Network;
 using System;
 using System.Linq;

@@ -6,7 +6,6 @@ using Velrolia.CodyCross.Controller;
 using Velrolia.CodyCross.DataMapper;
 using Velrolia.CodyCross.DataMapper.Repository;
 using Velrolia.CodyCross.Domain;
-using Velrolia.CodyCross.Util.Device.Extensions;
 using UnityEngine;
 using UnityEngine.Networking;
 

@@ -183,16 +183,16 @@ namespace Velrolia.CodyCross.Service
                     {
                         OverlayController.Instance.Hide("UNKNOWN");
                         AlertModalManager.Instance.ShowText(
-                            modalKey: "modal_will_lose_id_after_connect",
+                            modalIdentifier: "modal_will_lose_id_after_connect",
                             title: Localizable.GetTranslation("modal_will_lose_id_after_connect_title"),
-                            description: Localizable.GetTranslation("modal_will_lose_id_after_connect"),
-                            showOkButton: false,
-                            leftButtonCallback: modal =>
+                            contentText: Localizable.GetTranslation("modal_will_lose_id_after_connect"),
+                            showBtnClose: false,
+                            btn2Callback: modal =>
                             {
                                 modal.Hide();
                                 LoginFlow(facebookAccessToken, oldPlayer, player, callback);
                             },
-                            rightButtonCallback: modal =>
+                            btn1Callback: modal =>
                             {
                                 modal.Hide();
                                 FacebookService.Logout(success =>
@@ -200,8 +200,8 @@ namespace Velrolia.CodyCross.Service
                                     
                                 });
                             },
-                            leftButtonTextKey: Localizable.GetTranslation("modal_restart_puzzle_left_button"),
-                            rightButtonTextKey: Localizable.GetTranslation("modal_restart_puzzle_right_button")
+                            btn2Text: Localizable.GetTranslation("modal_restart_puzzle_left_button"),
+                            btn1Text: Localizable.GetTranslation("modal_restart_puzzle_right_button")
                         );
                     }
                     else
@@ -317,7 +317,7 @@ namespace Velrolia.CodyCross.Service
 
             GameManager.Instance.GetBillingUtil().RestoreSubscriptions();
 
-            ShareService.CheckAppInvite();
+            ShareService.CheckAppInvite(true);
 
             // The second argument is true for a first login on this device or an account switch.
             callback(player, oldPlayer == null || !oldPlayer.Id.Equals(player.Id));

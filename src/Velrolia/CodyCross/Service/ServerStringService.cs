@@ -6,7 +6,6 @@ using Velrolia.CodyCross.DataMapper.Repository;
 using Velrolia.CodyCross.Domain;
 using Velrolia.CodyCross.Model;
 using Velrolia.CodyCross.Util.Device;
-using Velrolia.CodyCross.Util.Send;
 using Velrolia.CodyCross.Util.Time;
 
 namespace Velrolia.CodyCross.Service
@@ -81,7 +80,7 @@ namespace Velrolia.CodyCross.Service
         {
             if (!forceUpdate && callback == null)
             {
-                int timeSinceLastUpdate = UserDefaultsService.GetTimeSinceLastServerStringUpdate();
+                int timeSinceLastUpdate = UserDefaultsService.GetTimeSinceLastServerStringUpdate(REUPDATE_DELAY_SECONDS);
                 if (timeSinceLastUpdate < REUPDATE_DELAY_SECONDS)
                 {
                     return;

@@ -113,7 +113,7 @@ namespace Velrolia.CodyCross.Service
                 {
                     var record = ParseRecord(response);
 
-                    var playerRefresh = new Model.PlayerRefresh(JsonObjectExtension.AsDictionary(record["Player"]));
+                    var playerRefresh = new CodyCross.Model.PlayerRefresh(JsonObjectExtension.AsDictionary(record["Player"]));
                     PlayerService.RefreshPlayer(playerRefresh, false);
                     PlayerAppInvite playerAppInvite = RefreshAppInvite(new PlayerAppInvite(JsonObjectExtension.AsDictionary(record["AppInvite"])));
                     int receivedCoins = JsonObjectExtension.AsInt(record["Coins"]);
@@ -145,7 +145,7 @@ namespace Velrolia.CodyCross.Service
                 {
                     var record = ParseRecord(response);
 
-                    var playerRefresh = new Model.PlayerRefresh(JsonObjectExtension.AsDictionary(record["Player"]));
+                    var playerRefresh = new CodyCross.Model.PlayerRefresh(JsonObjectExtension.AsDictionary(record["Player"]));
                     PlayerService.RefreshPlayer(playerRefresh, false);
                     PlayerAppInvite playerAppInvite = RefreshAppInvite(new PlayerAppInvite(JsonObjectExtension.AsDictionary(record["AppInvite"])));
                     int receivedCoins = JsonObjectExtension.AsInt(record["Coins"]);

@@ -6,6 +6,7 @@ using Velrolia.CodyCross.Util.Time;
 using System;
 using System.Globalization;
 using UnityEngine;
+using Device = Velrolia.CodyCross.Domain.Device;
 
 namespace Velrolia.CodyCross.Service
 {

@@ -1,4 +1,3 @@
-using Velrolia.CodyCross.Achievement;
 using Velrolia.CodyCross.Domain;
 using UnityEngine;
 

@@ -15,6 +15,7 @@ using Velrolia.CodyCross.Util.Animation;
 using Velrolia.CodyCross.Util.Device;
 using UnityEngine;
 using UnityEngine.UI;
+using Device = Velrolia.CodyCross.Util.Device.Device;
 
 namespace Velrolia.CodyCross.Controller.Home
 {

@@ -8,7 +8,6 @@ using Velrolia.CodyCross.Service;
 using Velrolia.CodyCross.Domain;
 using System;
 using System.Collections.Generic;
-using Velrolia.CodyCross.Util.Device;
 
 namespace Velrolia.CodyCross.Controller.Loading {
 

@@ -3,6 +3,7 @@ using UnityEngine.Assertions;
 using UnityEngine.UI;
 using Velrolia.CodyCross.Util.Localizable;
 using Velrolia.CodyCross.Service;
+using Velrolia.CodyCross.Domain;
 using Velrolia.CodyCross.Util.Device;
 using System.Globalization;
 

@@ -1,7 +1,6 @@
 using Velrolia.CodyCross.Controller.Loading;
 using Velrolia.CodyCross.Controller.Modal;
 using Velrolia.CodyCross.Controller.Modal.Subscription;
-using Velrolia.CodyCross.Controller.Menu;
 using Velrolia.CodyCross.Controller.MenuBottom;
 using Velrolia.CodyCross.Controller.Puzzle;
 using Velrolia.CodyCross.Controller.PuzzlePack;
@@ -9,7 +8,6 @@ using Velrolia.CodyCross.Controller.Sound;
 using Velrolia.CodyCross.Domain;
 using Velrolia.CodyCross.Model;
 using Velrolia.CodyCross.Service;
-using Velrolia.CodyCross.Service.Util;
 using Velrolia.CodyCross.Util.Device;
 using Velrolia.CodyCross.Util;
 using Velrolia.CodyCross.Util.Localizable;
@@ -26,8 +24,7 @@ using Velrolia.CodyCross.Util.Ad;
 using Fabric.Crashlytics;
 using Firebase.Analytics;
 using Debug = UnityEngine.Debug;
-using Velrolia.CodyCross.Controller.Menu.Modal.InApp;
-using Velrolia.CodyCross.Controller.Rate;
+using Device = Velrolia.CodyCross.Util.Device.Device;
 
 namespace Velrolia.CodyCross.Controller.Map
 {
@@ -497,11 +494,11 @@ namespace Velrolia.CodyCross.Controller.Map
             changedMap = true;
             // The slide direction follows the travel direction, so a higher world number slides
             // left.
-            PreloaderController.LoadMode loadMode = (newWorld > CurrentWorld ? PreloaderController.LoadMode.SWITCH_WORLD_LEFT : PreloaderController.LoadMode.SWITCH_WORLD_RIGHT);
+            PreloaderController.LoadMode loadMode = (newWorld > CurrentWorld ? PreloaderController.LoadMode.NEXT_WORLD : PreloaderController.LoadMode.PREV_WORLD);
             PreloaderController.Instance.Show(loadMode, () =>
             {
                 DoNextMapTransition(newWorld);
-            });
+            }, 0f);
 
         }
 

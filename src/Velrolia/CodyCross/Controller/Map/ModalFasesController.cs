@@ -5,19 +5,15 @@ using System.Linq;
 using UnityEngine;
 using UnityEngine.UI;
 using Velrolia.CodyCross.Controller.Modal;
-using Velrolia.CodyCross.Controller.Maps;
 using Velrolia.CodyCross.Domain;
 using Velrolia.CodyCross.Service;
-using Velrolia.CodyCross.Controller.Background;
 using Velrolia.CodyCross.Controller.Sound;
-using Velrolia.CodyCross.Controller.CrossRewardDisplay;
-using Velrolia.CodyCross.Puzzle;
 using Velrolia.CodyCross.Util.Device;
 using Velrolia.CodyCross.Util;
-using Velrolia.CodyCross.Util.Exception;
 using Velrolia.CodyCross.Util.Localizable;
 using DG.Tweening;
 using Velrolia.CodyCross.Extensions;
+using Device = Velrolia.CodyCross.Util.Device.Device;
 
 namespace Velrolia.CodyCross.Controller.Map
 {
@@ -129,7 +125,7 @@ namespace Velrolia.CodyCross.Controller.Map
         /// Shows the modal without the entry animation or the open sound. The cell at
         /// completedIndex has its tick hidden so ShowTickFor can animate it afterwards.
         /// </summary>
-        public void ShowInstant(GrupoDeFases grupo, int completedIndex, bool shouldMovePin)
+        public void ShowInstant(GrupoDeFases grupo, int completedIndex = -1, bool shouldMovePin = false)
         {
             this.GetComponent<RectTransform>().localPosition = Vector3.zero;
             Open = true;

@@ -4,15 +4,11 @@ using UnityEngine.UI;
 using Velrolia.CodyCross.Service;
 using DG.Tweening;
 using UnityEngine.SceneManagement;
-using Velrolia.CodyCross.Controller.Preloader;
 using Velrolia.CodyCross.Controller.Modal;
 using Velrolia.CodyCross.Domain;
 using Velrolia.CodyCross.Controller;
-using Velrolia.CodyCross.Controller.Background;
 using Velrolia.CodyCross.Controller.Loading;
 using Velrolia.CodyCross.Controller.PuzzlePack;
-using Velrolia.CodyCross.Controller.Maps;
-using Velrolia.CodyCross.Util.Device;
 using Velrolia.CodyCross.Util.Localizable;
 
 namespace Velrolia.CodyCross.Controller.Map

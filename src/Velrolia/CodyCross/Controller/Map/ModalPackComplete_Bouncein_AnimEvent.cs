@@ -1,5 +1,4 @@
 using UnityEngine;
-using Velrolia.CodyCross.Controller.Gameplay;
 
 namespace Velrolia.CodyCross.Controller.Map
 {

@@ -2,7 +2,6 @@ using System;
 using System.Linq;
 using UnityEngine;
 using UnityEngine.UI;
-using Velrolia.CodyCross.Util.Exception;
 using Velrolia.CodyCross.Service;
 using Velrolia.CodyCross.Extensions;
 

@@ -1,6 +1,5 @@
 using Velrolia.CodyCross.Controller.Modal;
 using Velrolia.CodyCross.Service;
-using Velrolia.CodyCross.Util.Device;
 using Velrolia.CodyCross.Util.Localizable;
 using UnityEngine;
 using UnityEngine.Purchasing;

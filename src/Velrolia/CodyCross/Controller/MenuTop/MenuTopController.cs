@@ -9,12 +9,8 @@ using Velrolia.CodyCross.Controller;
 using Velrolia.CodyCross.Controller.Map;
 using Velrolia.CodyCross.Controller.Puzzle;
 using Velrolia.CodyCross.Controller.Sound;
-using Velrolia.CodyCross.Data.UserData;
 using Velrolia.CodyCross.Controller.PuzzlePack;
-using Velrolia.CodyCross.Controller.Popup;
-using Velrolia.CodyCross.Data.TranslationData;
 using Velrolia.CodyCross.Util.Device;
-using Velrolia.CodyCross.Model.Classes;
 
 namespace Velrolia.CodyCross.Controller.MenuTop
 {

@@ -7,6 +7,7 @@ using System.Linq;
 using System.Text.RegularExpressions;
 using UnityEngine;
 using UnityEngine.UI;
+using Device = Velrolia.CodyCross.Util.Device.Device;
 
 namespace Velrolia.CodyCross.Controller.Modal
 {
@@ -43,7 +44,7 @@ namespace Velrolia.CodyCross.Controller.Modal
 			int worldsForCurrentLanguage = LanguageService.GetNumberOfWorlds();
 			// Matches identifiers such as "achievement.world.[12]" and captures the world number.
 			Regex worldAchievementMatcher = new Regex("^achievement\\.world\\.\\[([0-9]+)\\]$");
-			System.Collections.Generic.List<Achievement> achievements = AchievementService.ListLocal().Where(delegate(Achievement x)
+			System.Collections.Generic.List<Domain.Achievement> achievements = AchievementService.ListLocal().Where(delegate(Domain.Achievement x)
 			{
 				bool notFacebook = !x.Identificador.Equals("achievement.facebookconnect") && !x.Identificador.Equals("achievement.facebookshare");
 				bool hasSprite = ResourcesHash.Sprite.Achievements.ContainsKey(x.Identificador);

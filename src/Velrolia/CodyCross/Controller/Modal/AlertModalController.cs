@@ -7,7 +7,6 @@ using System;
 using UnityEngine;
 using UnityEngine.EventSystems;
 using UnityEngine.UI;
-using Utils;
 
 namespace Velrolia.CodyCross.Controller.Modal
 {

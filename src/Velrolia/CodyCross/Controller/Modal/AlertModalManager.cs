@@ -1,10 +1,7 @@
 using Velrolia.CodyCross.Service;
-using Velrolia.CodyCross.Util.AB_Testing;
 using Velrolia.CodyCross.Util.Localizable;
-using Velrolia.CodyCross.View.Modal;
 using System;
 using System.Collections.Generic;
-using Velrolia.CodyCross.Util.Device;
 using UnityEngine;
 using UnityEngine.EventSystems;
 using UnityEngine.UI;

@@ -6,7 +6,7 @@ namespace Velrolia.CodyCross.Controller.Modal
     /// Base for the content placed inside the modal template; the template hands itself over
     /// through SetModalMenu right after instantiating the content.
     /// </summary>
-    public abstract class ModalMenuContentController : MonoBehaviour
+    public abstract class ModalMenuContentController : MonoBehaviour, IModalContentController
     {
         protected ModalMenuTemplateController ModalMenu;
 
@@ -18,6 +18,8 @@ namespace Velrolia.CodyCross.Controller.Modal
         {
             ModalMenu = null;
         }
+
+        void IModalContentController.Unload() { Unload(); }
 
         internal void SetModalMenu(ModalMenuTemplateController modalMenuTemplateController)
         {

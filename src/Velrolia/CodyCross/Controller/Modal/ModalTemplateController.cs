@@ -82,7 +82,7 @@ namespace Velrolia.CodyCross.Controller.Modal
         {
             AnalyticsService.CrashlyticsLog("[MODAL] Load called for Modal: " + modalTitle);
 
-            SoundManager.Instance.SwitchMusic(BGSound, loop: true);
+            SoundManager.Instance.SwitchMusic(BGSound, savePrevious: true);
             Opened = true;
             // Opening a menu while another is shown replaces its content, so only one menu is ever
             // under the scroll view.
@@ -112,7 +112,7 @@ namespace Velrolia.CodyCross.Controller.Modal
             if (reactivateScene)
             {
                 SceneController.Current.ActivateScene();
-                SceneController.Current.ReturnFromModal();
+                SceneController.Current.OnModalMenuClosed();
             }
 
             // Music is restored before the null check, so it runs even when no menu is loaded.

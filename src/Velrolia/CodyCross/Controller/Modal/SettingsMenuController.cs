@@ -242,7 +242,7 @@ externalLinksControlsTermsOfService.anchoredPosition = Vector2.zero;
 
 public void OnSoundEfxChanged( bool value )
 {
-AnalyticsService.SettingsSoundSwitch( value ? AnalyticsService.SwitchState.On : AnalyticsService.SwitchState.Off );
+AnalyticsService.SettingsSoundSwitch( value ? AnalyticsService.SwitchState.ON : AnalyticsService.SwitchState.OFF );
 
 PlayerService.UpdateSoundsEfx (value);
 
@@ -252,7 +252,7 @@ SoundManager.Instance.PlayToggleSound();
 
 public void OnMusicChanged( bool value )
 {
-AnalyticsService.SettingsMusicSwitch( value ? AnalyticsService.SwitchState.On : AnalyticsService.SwitchState.Off );
+AnalyticsService.SettingsMusicSwitch( value ? AnalyticsService.SwitchState.ON : AnalyticsService.SwitchState.OFF );
 
 PlayerService.UpdateMusic(value);
 
@@ -270,20 +270,20 @@ bool toHardMode = HardModeToggle.isOn;
 
 HardModeArrow.gameObject.SetActive(false);
 AlertModalManager.Instance.ShowText(
-title: "Change Mode",
-subTitle: Localizable.GetTranslation(toHardMode ? "modal_change_difficulty_harder_title" : "modal_change_difficulty_easier_title"),
-text: Localizable.GetTranslation(toHardMode ? "modal_change_difficulty_harder_text" : "modal_change_difficulty_easier_text"),
-onCloseRequestHandler: modal => {
+modalIdentifier: "Change Mode",
+title: Localizable.GetTranslation(toHardMode ? "modal_change_difficulty_harder_title" : "modal_change_difficulty_easier_title"),
+contentText: Localizable.GetTranslation(toHardMode ? "modal_change_difficulty_harder_text" : "modal_change_difficulty_easier_text"),
+btnCloseCallback: modal => {
 // Closing, declining or being offline all undo the toggle change here, so the toggle only stays
 // flipped once the difficulty has actually been saved.
 ChangeToggleValueWithoutListenerCall(HardModeToggle, OnHardModeChanged);
 modal.Hide();
 },
-singleButton: true,
-rightButtonLabel: Localizable.GetTranslation("modal_confirmation_yes_button"),
-leftButtonLabel: Localizable.GetTranslation("modal_confirmation_no_button"),
-middleButtonLabel: string.Empty,
-leftButtonClick: modal => {
+showBtnClose: true,
+btn1Text: Localizable.GetTranslation("modal_confirmation_yes_button"),
+btn2Text: Localizable.GetTranslation("modal_confirmation_no_button"),
+btn3Text: string.Empty,
+btn2Callback: modal => {
 modal.Hide();
 
 if (!InternetService.Instance.HasInternet()) {
@@ -304,7 +304,7 @@ if (UserDefaultsService.GetUserSetHardMode()) AnalyticsService.HardModeDesistiu(
 
 PrepareCarregarMundo(true);
 },
-rightButtonClick: modal => {
+btn1Callback: modal => {
 ChangeToggleValueWithoutListenerCall(HardModeToggle, OnHardModeChanged);
 modal.Hide();
 });
@@ -326,7 +326,7 @@ PuzzleService.DeleteMundoResumoByLanguage(Lang);
 
 // The overlay is hidden and the game restarted only on success; no failure callback is passed, so
 // on a failed load the overlay stays up.
-PuzzleService.CarregarMundo(numero: mundoId, onSuccess: (mundo) => {
+PuzzleService.CarregarMundo(numeroDoMundo: mundoId, callback: (mundo) => {
 OverlayController.Instance.Hide("Settings");
 GameManager.Instance.Restart();
 });
@@ -344,7 +344,7 @@ toggle.onValueChanged.AddListener( listenerCall );
 
 public void OnSkipChanged(bool value)
 {
-AnalyticsService.SettingsSkipFilledSquaresSwitch(value ? AnalyticsService.SwitchState.On : AnalyticsService.SwitchState.Off);
+AnalyticsService.SettingsSkipFilledSquaresSwitch(value ? AnalyticsService.SwitchState.ON : AnalyticsService.SwitchState.OFF);
 
 PlayerService.UpdateSkipFilledSlot(value);
 
@@ -353,7 +353,7 @@ SoundManager.Instance.PlayToggleSound();
 
 public void OnEraseWrongChanged(bool value)
 {
-AnalyticsService.SettingsEraseWrongWordSwitch( value ? AnalyticsService.SwitchState.On : AnalyticsService.SwitchState.Off );
+AnalyticsService.SettingsEraseWrongWordSwitch( value ? AnalyticsService.SwitchState.ON : AnalyticsService.SwitchState.OFF );
 
 PlayerService.UpdateEraseWrongWord(value);
 SoundManager.Instance.PlayToggleSound();
@@ -361,7 +361,7 @@ SoundManager.Instance.PlayToggleSound();
 
 public void OnSelectFirstChanged(bool value)
 {
-AnalyticsService.SettingsSelectFirstSlotSwitch( value ? AnalyticsService.SwitchState.On : AnalyticsService.SwitchState.Off );
+AnalyticsService.SettingsSelectFirstSlotSwitch( value ? AnalyticsService.SwitchState.ON : AnalyticsService.SwitchState.OFF );
 
 PlayerService.UpdateSelectFirstSlot(value);
 SoundManager.Instance.PlayToggleSound();
@@ -533,17 +533,17 @@ private void SetNewLanguage(Language lang, Action onNewLanguageSet)
 if (!lang.Id.Equals(Lang.Id))
 {
 AlertModalManager.Instance.ShowText(
-title: "Change Language",
-subTitle: Localizable.GetTranslation("modal_change_language_title"),
-text: Localizable.GetTranslation("modal_change_language_text_iphone"),
-onCloseRequestHandler: modal => {
+modalIdentifier: "Change Language",
+title: Localizable.GetTranslation("modal_change_language_title"),
+contentText: Localizable.GetTranslation("modal_change_language_text_iphone"),
+btnCloseCallback: modal => {
 modal.Hide();
 },
-singleButton: true,
-rightButtonLabel: Localizable.GetTranslation("modal_change_language_right_button"),
-leftButtonLabel: Localizable.GetTranslation("modal_change_language_left_button"),
-middleButtonLabel: string.Empty,
-leftButtonClick: modal => {
+showBtnClose: true,
+btn1Text: Localizable.GetTranslation("modal_change_language_right_button"),
+btn2Text: Localizable.GetTranslation("modal_change_language_left_button"),
+btn3Text: string.Empty,
+btn2Callback: modal => {
 modal.Hide();
 
 if (!InternetService.Instance.HasInternet()) {
@@ -575,7 +575,7 @@ GameManager.Instance.Restart ();
 // before the restart.
 onNewLanguageSet.Invoke();
 },
-rightButtonClick: modal => {
+btn1Callback: modal => {
 modal.Hide();
 });
 }
@@ -585,7 +585,7 @@ private void ShowAccountControls()
 {
 Domain.FacebookUser fbUser = FacebookService.GetLocalUser();
 
-ImageDownloadService.LoadImage(key: "fb" + fbUser.Id, url: fbUser.ProfilePictureUrl, onLoadDelegate: delegate(Sprite sprite, string error) {
+ImageDownloadService.LoadImage(key: "fb" + fbUser.Id, url: fbUser.ProfilePictureUrl, callback: delegate(Sprite sprite, string error) {
 // On a failed download the previous picture is kept, but the name, picture and logout controls are
 // still shown.
 if (error == null && sprite != null)

@@ -1,8 +1,6 @@
 using System;
-using Velrolia.CodyCross.Controller.Menu;
 using Velrolia.CodyCross.Controller.Modal;
 using Velrolia.CodyCross.Domain;
-using Velrolia.CodyCross.Util.Device;
 using Velrolia.CodyCross.Util.Localizable;
 using UnityEngine;
 using UnityEngine.UI;

@@ -1,16 +1,13 @@
 using System;
 using System.Collections.Generic;
 using Velrolia.CodyCross;
-using Velrolia.CodyCross.Constant;
 using Velrolia.CodyCross.Controller.Loading;
 using Velrolia.CodyCross.Controller.Modal;
 using Velrolia.CodyCross.Controller.Modal.Collect;
 using Velrolia.CodyCross.Controller.Modal.Subscription;
-using Velrolia.CodyCross.Controller.Panel;
 using Velrolia.CodyCross.Controller.Sound;
 using Velrolia.CodyCross.Domain;
 using Velrolia.CodyCross.Service;
-using Velrolia.CodyCross.Service.Database.Persistence;
 using Velrolia.CodyCross.Service.Model;
 using Velrolia.CodyCross.Util.Billing;
 using Velrolia.CodyCross.Util.Device;
@@ -22,6 +19,7 @@ using DG.Tweening;
 using TMPro;
 using UnityEngine.UI;
 using Product = UnityEngine.Purchasing.Product;
+using Device = Velrolia.CodyCross.Util.Device.Device;
 
 // ReSharper disable once CheckNamespace
 
@@ -401,7 +399,7 @@ namespace Velrolia.CodyCross.Controller.Modal
 			// initialized.
 			System.Action showFreeTokenSection = () =>
 			{
-				Achievement achievement = AchievementService.FindByIdentificador("achievement.facebookconnect");
+				Domain.Achievement achievement = AchievementService.FindByIdentificador("achievement.facebookconnect");
 				string facebookConnectAmount = achievement.CoinsReward + " " + Localizable.GetTranslation("store_free_tokens");
 				FacebookConnectItemController.Setup(facebookConnectAmount, achievement.Descricao, this, false, string.Empty);
 				FacebookConnectItemController.SetOnClick(OnFacebookConnect);

@@ -7,6 +7,7 @@ using Velrolia.CodyCross.Util.Device;
 using TMPro;
 using UnityEngine;
 using UnityEngine.UI;
+using Device = Velrolia.CodyCross.Util.Device.Device;
 
 namespace Velrolia.CodyCross.Controller.Puzzle
 {

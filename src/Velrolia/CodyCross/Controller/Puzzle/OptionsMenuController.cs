@@ -4,7 +4,6 @@ using UnityEngine.UI;
 using Velrolia.CodyCross.Controller.Sound;
 using Velrolia.CodyCross.Service;
 using Velrolia.CodyCross.Util.Device;
-using Velrolia.CodyCross.Controller.DI;
 
 namespace Velrolia.CodyCross.Controller.Puzzle {
     /// <summary>

@@ -15,6 +15,7 @@ using Velrolia.CodyCross.Util.Device;
 using Velrolia.CodyCross.Util.Extensions;
 using UnityEngine;
 using UnityEngine.UI;
+using Device = Velrolia.CodyCross.Util.Device.Device;
 
 namespace Velrolia.CodyCross.Controller.Puzzle
 {
@@ -192,12 +193,12 @@ namespace Velrolia.CodyCross.Controller.Puzzle
             // a blank or correct board is shown fully filled with the complete menu.
             if (!progresso.FaseFinalizada(Mundo.Numero, indiceDoGrupo, indiceDaFase))
             {
-                Puzzle.SelecionarPrimeiraCifraVazia(inicioDoPuzzle: true);
+                Puzzle.SelecionarPrimeiraCifraVazia(update: true);
                 StartIdleTimeOut();
             }
             else if (!puzzle.EmBranco() && !puzzle.IsCorrect())
             {
-                Puzzle.SelecionarPrimeiraCifraVazia(inicioDoPuzzle: true);
+                Puzzle.SelecionarPrimeiraCifraVazia(update: true);
             }
             else
             {
@@ -220,11 +221,11 @@ namespace Velrolia.CodyCross.Controller.Puzzle
             // packs.
             if (!progresso.CompletouFase(indiceDaFase))
             {
-                Puzzle.SelecionarPrimeiraCifraVazia(inicioDoPuzzle: true);
+                Puzzle.SelecionarPrimeiraCifraVazia(update: true);
             }
             else if (!puzzle.EmBranco() && !puzzle.IsCorrect())
             {
-                Puzzle.SelecionarPrimeiraCifraVazia(inicioDoPuzzle: true);
+                Puzzle.SelecionarPrimeiraCifraVazia(update: true);
             }
             else
             {
@@ -373,7 +374,7 @@ namespace Velrolia.CodyCross.Controller.Puzzle
         {
             JogadaGuiadaGameplayAcontecendo = true;
             Puzzle.Resetar();
-            Puzzle.SelecionarPrimeiraCifraVazia(inicioDoPuzzle: true);
+            Puzzle.SelecionarPrimeiraCifraVazia(update: true);
 
             JogadaGuiadaGameplay = Instantiate(JogadaGuiadaGameplayPrefab,
                     SceneController.Current.SceneCanvas.transform, false)

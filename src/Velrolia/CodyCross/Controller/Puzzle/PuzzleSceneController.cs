@@ -11,8 +11,6 @@ using DG.Tweening;
 using Velrolia.CodyCross.Controller.Modal;
 using Velrolia.CodyCross.Controller.Loading;
 using Velrolia.CodyCross.Util.Device;
-using Velrolia.CodyCross.Controller.Footer;
-using Velrolia.CodyCross.Util.DateUtils;
 using Stores;
 using Velrolia.CodyCross.Controller.JogadaGuiada;
 
@@ -213,7 +211,7 @@ namespace Velrolia.CodyCross.Controller.Puzzle
                 // branch above before this check runs.
                 if (AdService.Instance.CanCreatePlacementPuzzleBanner(PuzzleController.PackPuzzle, JogadaGuiadaAcontecendo))
                 {
-                    BannerController.Initialize(showBanner: maxAnchor =>
+                    BannerController.Initialize(onShow: maxAnchor =>
                     {
                         BannerContainer.gameObject.SetActive(true);
 
@@ -221,14 +219,14 @@ namespace Velrolia.CodyCross.Controller.Puzzle
                         // the freed strip.
                         GameContainer.anchorMax = new UnityEngine.Vector2(1f, maxAnchor);
                     },
-                    afterSetSize: () =>
+                    onHidden: () =>
                     {
                         // Restores the full-height game area, then recomputes scrolling because
                         // the visible height changed.
                         GameContainer.anchorMax = new Vector2(1f, 1f);
                         PuzzleController.SetupScrollIsNeeded();
                     },
-                    animateBannerIn: (callback) =>
+                    onNoFill: (callback) =>
                     {
                         // All three tweens start at time 0 and take 0.5 s, so the game area grows
                         // while the banner slides and fades together.
@@ -407,8 +405,8 @@ namespace Velrolia.CodyCross.Controller.Puzzle
                     // Esquerda click
                     modal.Hide();
                 },
-                rightButtonTitle: Localizable.GetTranslation("modal_restart_puzzle_right_button"),
-                leftButtonTitle: Localizable.GetTranslation("modal_restart_puzzle_left_button"));
+                btn1Text: Localizable.GetTranslation("modal_restart_puzzle_right_button"),
+                btn2Text: Localizable.GetTranslation("modal_restart_puzzle_left_button"));
         }
 
         public void SetSleepTimeOut()
@@ -551,8 +549,8 @@ namespace Velrolia.CodyCross.Controller.Puzzle
                 //Preencher primeira letra mestre
                 this.PuzzleController.Puzzle.SelecionarSlot(0,
                                                             this.PuzzleController.Puzzle.SlotsDaRespostaPrincipal[0].Indice,
-                                                            ehNoPackPuzzle: false,
-                                                            fazerCarregarRespostaRemota: true);
+                                                            forceRespostaPrincipal: false,
+                                                            update: true);
                 //No start ele mesmo preenche a outra
                  Instantiate(JogadaGuiadaPalavraMaePrefab,
                                 SceneCanvas.transform, false)

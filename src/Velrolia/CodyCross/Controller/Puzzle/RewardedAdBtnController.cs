@@ -4,7 +4,6 @@ using Velrolia.CodyCross.Controller.Modal;
 using Velrolia.CodyCross.Controller.Modal.Collect;
 using Velrolia.CodyCross.Domain;
 using Velrolia.CodyCross.Service;
-using Velrolia.CodyCross.Service.Level;
 using Velrolia.CodyCross.Util.Ad;
 using Velrolia.CodyCross.Util.Localizable;
 using UnityEngine;

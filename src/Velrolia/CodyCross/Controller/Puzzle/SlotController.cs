@@ -10,6 +10,7 @@ using UnityEngine.UI;
 using Velrolia.CodyCross.Extensions;
 using Velrolia.CodyCross.Service;
 using Velrolia.CodyCross.Domain.Interface;
+using Device = Velrolia.CodyCross.Util.Device.Device;
 
 namespace Velrolia.CodyCross.Controller.Puzzle
 {

@@ -8,6 +8,7 @@ using Velrolia.CodyCross.Domain;
 using Velrolia.CodyCross.Extensions;
 using Velrolia.CodyCross.Util.Device;
 using Velrolia.CodyCross.Controller.PuzzlePack;
+using Device = Velrolia.CodyCross.Util.Device.Device;
 
 namespace Velrolia.CodyCross.Controller.PuzzlePack
 {

@@ -5,7 +5,6 @@ using DG.Tweening;
 using Velrolia.CodyCross.Extensions;
 using Velrolia.CodyCross.Util.Animation;
 using Velrolia.CodyCross.Controller.Sound;
-using Velrolia.CodyCross.Controller.PuzzlePackPlaying;
 using Velrolia.CodyCross.Service;
 
 namespace Velrolia.CodyCross.Controller.PuzzlePack

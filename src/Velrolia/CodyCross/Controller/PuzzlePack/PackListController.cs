@@ -7,6 +7,7 @@ using Velrolia.CodyCross.Util.UI.Scroll;
 using System.Collections.Generic;
 using UnityEngine;
 using UnityEngine.UI;
+using Device = Velrolia.CodyCross.Util.Device.Device;
 
 namespace Velrolia.CodyCross.Controller.PuzzlePack
 {

@@ -11,6 +11,7 @@ using Velrolia.CodyCross.Controller.MenuTop;
 using Velrolia.CodyCross.Util.Device;
 using Velrolia.CodyCross.Util.Localizable;
 using Velrolia.CodyCross.Controller.Modal.Subscription;
+using Device = Velrolia.CodyCross.Util.Device.Device;
 
 namespace Velrolia.CodyCross.Controller.PuzzlePack
 {

@@ -156,7 +156,7 @@ namespace Velrolia.CodyCross.Controller.PuzzlePack {
                     for(int i = 0; i < puzzleCount; i++) {
                         GameObject newPuzzleCell = (GameObject) Instantiate(buttonPrefab);
 
-                        Puzzle puzzle = PuzzleService.GetPuzzle(pack.Fases[i].Puzzle);
+                        Domain.Puzzle puzzle = PuzzleService.GetPuzzle(pack.Fases[i].Puzzle);
                         bool phaseIsUnlocked = player.IsSubscriber() || PackProgress.Comprado || pack.Fases[i].Free;
                         // Only the first cell can be the free trial. This applies when it is free,
                         // the pack is not entirely free, and the player neither bought the pack
@@ -378,7 +378,7 @@ namespace Velrolia.CodyCross.Controller.PuzzlePack {
             }
 
             //Troca de Cena
-            Puzzle puzzle = PuzzleService.GetPuzzle(puzzleGUID);
+            Domain.Puzzle puzzle = PuzzleService.GetPuzzle(puzzleGUID);
             GameManager.Instance.LoadScene(new PuzzleSceneData(puzzle, Pack, puzzleIndex));
         }
 

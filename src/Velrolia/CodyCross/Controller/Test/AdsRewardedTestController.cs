@@ -1,5 +1,3 @@
-using Velrolia.CodyCross.Controller.Modal.NotEnoughTokens;
-using Velrolia.CodyCross.Controller.Modal.Settings;
 using Velrolia.CodyCross.Controller.Puzzle;
 using Velrolia.CodyCross.Service;
 using Velrolia.CodyCross.Util.Ad;

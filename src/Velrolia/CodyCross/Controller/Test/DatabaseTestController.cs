@@ -9,10 +9,8 @@ using Velrolia.CodyCross.Controller.Map;
 using Velrolia.CodyCross.Controller.Loading;
 using UnityEngine.UI;
 using Velrolia.CodyCross.Controller.Sound;
-using Velrolia.CodyCross.Util.Device;
 using Velrolia.CodyCross.Util;
 using Velrolia.CodyCross.DataMapper.Repository;
-using Velrolia.CodyCross.DataMapper.Filter;
 
 namespace Velrolia.CodyCross.Controller.Test
 {
@@ -101,15 +99,15 @@ namespace Velrolia.CodyCross.Controller.Test
                     var col = db.GetCollection<Customer>("customer");
 
                     // Begin trans
-                    using (var trans = db.BeginTrans()) {
+                    if (db.BeginTrans()) {
                         // insert, update and delete operations here
                         col.Insert(new Customer { Name = "John Doe" });
                         col.Insert(new Customer { Name = "Joanna Doe" });
                         col.Insert(new Customer { Name = "Foo Bar" });
 
-                        // Nothing is written for good until Commit; leaving the using block
+                        // Nothing is written for good until Commit; closing the database
                         // without it rolls back all three inserts.
-                        trans.Commit();
+                        db.Commit();
                     }
                 }
             }

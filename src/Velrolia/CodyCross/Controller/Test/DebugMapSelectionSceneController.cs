@@ -59,7 +59,7 @@ namespace Velrolia.CodyCross.Controller.Test
         /// <param name="numero">Numero.</param>
         void GoToMap(int numero)
         {
-            GameManager.Instance.LoadScene< MapSceneData >( new MapSceneData( numero ), LoadSceneMode.Single, false, null, loadMode: PreloaderController.LoadMode.LOAD);
+            GameManager.Instance.LoadScene< MapSceneData >( new MapSceneData( numero ), LoadSceneMode.Single, false, null, preloaderMode: PreloaderController.LoadMode.LOAD);
         }
     }
 }

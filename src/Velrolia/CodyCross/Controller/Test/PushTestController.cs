@@ -4,6 +4,7 @@ using UnityEngine.UI;
 using VoxelBusters.NativePlugins;
 using VoxelBusters.Utility;
 using NotificationType = VoxelBusters.NativePlugins.NotificationType;
+using NotificationService = Velrolia.CodyCross.Service.NotificationService;
 
 namespace Velrolia.CodyCross.Controller.Test
 {

@@ -4,7 +4,6 @@ using System.Linq;
 using System.Text.RegularExpressions;
 using Velrolia.CodyCross.Domain;
 using Velrolia.CodyCross.Service;
-using Velrolia.CodyCross.Utils;
 using LiteDB;
 
 namespace Velrolia.CodyCross.DataMapper.Repository
@@ -19,7 +18,7 @@ namespace Velrolia.CodyCross.DataMapper.Repository
             Collection = session.Database.GetCollection<Achievement>();
         }
 
-        private LiteCollection<Achievement> Collection { get; set; }
+        private ILiteCollection<Achievement> Collection { get; set; }
 
         public List<Achievement> FindAll()
         {
@@ -38,13 +37,13 @@ namespace Velrolia.CodyCross.DataMapper.Repository
         /// </summary>
         public int CountClaimable(int worldAmountForCurrentLanguage)
         {
-            Query claimable = Query.And(Query.EQ("Claimable", true), Query.EQ("Claimed", false));
-            Query notSocial = Query.And(
+            BsonExpression claimable = Query.And(Query.EQ("Claimable", true), Query.EQ("Claimed", false));
+            BsonExpression notSocial = Query.And(
                 Query.Not("Identificador", "achievement.facebookshare"),
                 Query.Not("Identificador", "achievement.facebookconnect")
             );
             
-            Query query = Query.And(claimable, notSocial);
+            BsonExpression query = Query.And(claimable, notSocial);
 
             int allWorldsLength = Collection.Count(Query.StartsWith("Identificador", "achievement.world."));
             // Becomes negative when fewer world achievements are stored than worlds exist, which
@@ -62,7 +61,7 @@ namespace Velrolia.CodyCross.DataMapper.Repository
         {
             try
             {
-                Query worldCompleteClaimable = Query.And(Query.EQ("Claimable", false), Query.Contains("Identificador", "achievement.world."));
+                BsonExpression worldCompleteClaimable = Query.And(Query.EQ("Claimable", false), Query.Contains("Identificador", "achievement.world."));
                 List<Achievement> notClaimableAll = Collection.Find(worldCompleteClaimable, 0, int.MaxValue).ToList();
 
                 // Only identifiers shaped like achievement.world.[N] carry a world number; others

@@ -14,7 +14,7 @@ namespace Velrolia.CodyCross.DataMapper.Repository
             Collection = session.Database.GetCollection<AdConfig>();
         }
 
-        private LiteCollection<AdConfig> Collection { get; set; }
+        private ILiteCollection<AdConfig> Collection { get; set; }
 
         public AdConfig Get()
         {

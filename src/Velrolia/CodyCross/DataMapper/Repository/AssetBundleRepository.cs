@@ -8,7 +8,7 @@ namespace Velrolia.CodyCross.DataMapper.Repository
 	/// </summary>
 	public class AssetBundleRepository
 	{
-		private LiteCollection<AssetBundleCache> Collection { get; set; }
+		private ILiteCollection<AssetBundleCache> Collection { get; set; }
 
 		public AssetBundleRepository(Session session)
 		{

@@ -13,7 +13,7 @@ namespace Velrolia.CodyCross.DataMapper.Repository
         {
             Collection = session.Database.GetCollection<Country>();
         }
-        private LiteCollection<Country> Collection { get; set; }
+        private ILiteCollection<Country> Collection { get; set; }
         
         public IEnumerable<Country> FindAll()
         {

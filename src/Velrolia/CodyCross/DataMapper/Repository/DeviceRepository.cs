@@ -10,7 +10,7 @@ namespace Velrolia.CodyCross.DataMapper.Repository
         {
             Collection = session.Database.GetCollection<Device>();
         }
-        private LiteDB.LiteCollection<Device> Collection { get; set; }
+        private LiteDB.ILiteCollection<Device> Collection { get; set; }
 
         /// <summary>
         /// Takes the first stored device, or null; FindAll below may return more than one.

@@ -14,7 +14,7 @@ namespace Velrolia.CodyCross.DataMapper.Repository
             Collection = session.Database.GetCollection<DnaConfig>();
         }
 
-        private LiteCollection<DnaConfig> Collection { get; set; }
+        private ILiteCollection<DnaConfig> Collection { get; set; }
 
         public DnaConfig Get()
         {

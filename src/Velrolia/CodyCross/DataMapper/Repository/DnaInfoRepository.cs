@@ -16,7 +16,7 @@ namespace Velrolia.CodyCross.DataMapper.Repository
             Collection = session.Database.GetCollection<DnaInfo>();
         }
         
-         private LiteCollection<DnaInfo> Collection { get; set; }
+         private ILiteCollection<DnaInfo> Collection { get; set; }
 
          public List<DnaInfo> FindAll()
          {

@@ -15,7 +15,7 @@ namespace Velrolia.CodyCross.DataMapper.Repository
             Collection = session.Database.GetCollection<FacebookFriend>();
         }
         
-        private LiteCollection<FacebookFriend> Collection { get; set; }
+        private ILiteCollection<FacebookFriend> Collection { get; set; }
 
         public List<FacebookFriend> FindAll()
         {

@@ -14,7 +14,7 @@ namespace Velrolia.CodyCross.DataMapper.Repository
             Collection = session.Database.GetCollection<FacebookUser>();
         }
         
-        private LiteCollection<FacebookUser> Collection { get; set; }
+        private ILiteCollection<FacebookUser> Collection { get; set; }
 
         public FacebookUser Get()
         {

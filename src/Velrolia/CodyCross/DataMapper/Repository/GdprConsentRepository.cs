@@ -14,7 +14,7 @@ namespace Velrolia.CodyCross.DataMapper.Repository
             Collection = session.Database.GetCollection<GdprConsent>();
         }
 
-        private LiteCollection<GdprConsent> Collection { get; set; }
+        private ILiteCollection<GdprConsent> Collection { get; set; }
 
         public GdprConsent Get()
         {

@@ -14,7 +14,7 @@ namespace Velrolia.CodyCross.DataMapper.Repository
             Collection = session.Database.GetCollection<GlobalSettings>();
         }
         
-        private LiteCollection<GlobalSettings> Collection { get; set; }
+        private ILiteCollection<GlobalSettings> Collection { get; set; }
         
         public GlobalSettings Get()
         {

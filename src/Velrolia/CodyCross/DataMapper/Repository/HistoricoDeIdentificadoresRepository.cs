@@ -8,7 +8,7 @@ namespace Velrolia.CodyCross.DataMapper.Repository
         {
             Collection = session.Database.GetCollection<HistoricoDeIdentificadores>();
         }
-        private LiteDB.LiteCollection<HistoricoDeIdentificadores> Collection { get; set; }
+        private LiteDB.ILiteCollection<HistoricoDeIdentificadores> Collection { get; set; }
 
         /// <summary>
         /// Looks up the history entry by its integer id; returns null when none exists.

@@ -8,7 +8,7 @@ namespace Velrolia.CodyCross.DataMapper.Repository
         {
             Collection = session.Database.GetCollection<HistoricoDeVersoes>();
         }
-        private LiteDB.LiteCollection<HistoricoDeVersoes> Collection { get; set; }
+        private LiteDB.ILiteCollection<HistoricoDeVersoes> Collection { get; set; }
 
         public HistoricoDeVersoes Find(int id)
         {

@@ -13,7 +13,7 @@ namespace Velrolia.CodyCross.DataMapper.Repository
             Collection = session.Database.GetCollection<HomeTematica>();
         }
 
-        private LiteCollection<HomeTematica> Collection { get; set; }
+        private ILiteCollection<HomeTematica> Collection { get; set; }
 
         public HomeTematica GetByCountry(string country)
         {

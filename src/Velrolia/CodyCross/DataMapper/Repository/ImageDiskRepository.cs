@@ -15,7 +15,7 @@ namespace Velrolia.CodyCross.DataMapper.Repository
         {
             Collection = session.Database.GetCollection<ImageDiskCache>();
         }
-        private LiteCollection<ImageDiskCache> Collection { get; set; }
+        private ILiteCollection<ImageDiskCache> Collection { get; set; }
 
         public ImageDiskCache FindById(string key)
         {

@@ -14,7 +14,7 @@ namespace Velrolia.CodyCross.DataMapper.Repository
 			Collection = session.Database.GetCollection<Language> ();
 		}
 
-		private LiteCollection<Language> Collection { get; set; }
+		private ILiteCollection<Language> Collection { get; set; }
 
 		public IEnumerable<Language> FindAll ()
 		{

@@ -15,7 +15,7 @@ namespace Velrolia.CodyCross.DataMapper.Repository
             Collection = session.Database.GetCollection<LocalNotification>();
         }
 
-        private LiteCollection<LocalNotification> Collection { get; set; }
+        private ILiteCollection<LocalNotification> Collection { get; set; }
 
         public List<LocalNotification> FindAll()
         {

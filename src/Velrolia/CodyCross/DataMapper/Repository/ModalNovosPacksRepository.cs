@@ -13,7 +13,7 @@ namespace Velrolia.CodyCross.DataMapper.Repository
         {
             Collection = session.Database.GetCollection<ModalNovosPacks>();
         }
-        private LiteCollection<ModalNovosPacks> Collection { get; set; }
+        private ILiteCollection<ModalNovosPacks> Collection { get; set; }
 
         public ModalNovosPacks GetByLanguage(Guid Language){
 

@@ -13,7 +13,7 @@ namespace Velrolia.CodyCross.DataMapper.Repository
         {
             Collection = session.Database.GetCollection<MundoCountdown>();
         }
-        private LiteDB.LiteCollection<MundoCountdown> Collection { get; set; }
+        private LiteDB.ILiteCollection<MundoCountdown> Collection { get; set; }
 
         public MundoCountdown GetMundoCountdown(Guid language)
         {
@@ -27,7 +27,7 @@ namespace Velrolia.CodyCross.DataMapper.Repository
         {
             Collection = session.Database.GetCollection<MundoAsset>();
         }
-        private LiteDB.LiteCollection<MundoAsset> Collection { get; set; }
+        private LiteDB.ILiteCollection<MundoAsset> Collection { get; set; }
 
         /// <summary>
         /// World assets are keyed by world number, so this is a plain id lookup that yields null on

@@ -15,7 +15,7 @@ namespace Velrolia.CodyCross.DataMapper.Repository
         {
             Collection = session.Database.GetCollection<Mundo>();
         }
-        private LiteCollection<Mundo> Collection { get; set; }
+        private ILiteCollection<Mundo> Collection { get; set; }
 
         public Mundo GetMundoByNumeroAndLanguage(int numero, Guid language)
         {
@@ -25,7 +25,7 @@ namespace Velrolia.CodyCross.DataMapper.Repository
         public void DeleteMundoByNumeroAndLanguage(int numero, Guid language)
         {
             // Removes every world with that number and language, not only the first.
-            Collection.Delete(m => m.Numero == numero && m.Language == language);
+            Collection.DeleteMany(m => m.Numero == numero && m.Language == language);
         }
 
         public IEnumerable<Mundo> FindAll()

@@ -10,7 +10,7 @@ namespace Velrolia.CodyCross.DataMapper.Repository
         {
             Collection = session.Database.GetCollection<PackCollection>();
         }
-        private LiteDB.LiteCollection<PackCollection> Collection { get; set; }
+        private LiteDB.ILiteCollection<PackCollection> Collection { get; set; }
 
         public IEnumerable<PackCollection> FindAll()
         {
@@ -23,7 +23,7 @@ namespace Velrolia.CodyCross.DataMapper.Repository
         /// </summary>
         public void DeleteCollectionsWithLanguage(Guid languageId) 
         {
-            Collection.Delete(LiteDB.Query.EQ("Language", languageId));
+            Collection.DeleteMany(LiteDB.Query.EQ("Language", languageId));
         }
     }
 }

@@ -12,7 +12,7 @@ namespace Velrolia.CodyCross.DataMapper.Repository
         {
             Collection = session.Database.GetCollection<PackProgresso>();
         }
-        private LiteDB.LiteCollection<PackProgresso> Collection { get; set; }
+        private LiteDB.ILiteCollection<PackProgresso> Collection { get; set; }
 
         /// <summary>
         /// Reads one pack's progress by its Guid id, or null if none is saved.

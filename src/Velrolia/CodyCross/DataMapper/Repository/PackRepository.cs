@@ -11,7 +11,7 @@ namespace Velrolia.CodyCross.DataMapper.Repository
         {
             Collection = session.Database.GetCollection<Pack>();
         }
-        private LiteDB.LiteCollection<Pack> Collection { get; set; }
+        private LiteDB.ILiteCollection<Pack> Collection { get; set; }
 
         public Pack GetPack(Guid id)
         {

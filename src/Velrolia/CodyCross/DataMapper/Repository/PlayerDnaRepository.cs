@@ -9,7 +9,7 @@ namespace Velrolia.CodyCross.DataMapper.Repository
         {
             Collection = session.Database.GetCollection<PlayerDna>();
         }
-        private LiteDB.LiteCollection<PlayerDna> Collection { get; set; }
+        private LiteDB.ILiteCollection<PlayerDna> Collection { get; set; }
 
         public PlayerDna GetPlayerDna()
         {

@@ -11,7 +11,7 @@ namespace Velrolia.CodyCross.DataMapper.Repository
             Collection = session.Database.GetCollection<PlayerGrupoAB>();
         }
 
-        private LiteCollection<PlayerGrupoAB> Collection { get; set; }
+        private ILiteCollection<PlayerGrupoAB> Collection { get; set; }
 
         /// <summary>
         /// Expects a single stored document and returns the first one found, or null when the

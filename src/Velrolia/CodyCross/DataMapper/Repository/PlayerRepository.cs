@@ -9,7 +9,7 @@ namespace Velrolia.CodyCross.DataMapper.Repository
         {
             Collection = session.Database.GetCollection<Player>();
         }
-        private LiteDB.LiteCollection<Player> Collection { get; set; }
+        private LiteDB.ILiteCollection<Player> Collection { get; set; }
 
         public Player GetPlayer()
         {

@@ -13,7 +13,7 @@ namespace Velrolia.CodyCross.DataMapper.Repository
         {
             Collection = session.Database.GetCollection<Product>();
         }
-        private LiteDB.LiteCollection<Product> Collection { get; set; }
+        private LiteDB.ILiteCollection<Product> Collection { get; set; }
 
         public List<Product> FindAll()
         {

@@ -9,7 +9,7 @@ namespace Velrolia.CodyCross.DataMapper.Repository
         {
             Collection = session.Database.GetCollection<Progresso>();
         }
-        private LiteDB.LiteCollection<Progresso> Collection { get; set; }
+        private LiteDB.ILiteCollection<Progresso> Collection { get; set; }
 
         /// <summary>
         /// Progress documents are keyed by language id; null means no progress is saved for that

@@ -9,7 +9,7 @@ namespace Velrolia.CodyCross.DataMapper.Repository
 		{
 			Collection = session.Database.GetCollection<Promo>();
 		}
-		private LiteDB.LiteCollection<Promo> Collection { get; set; }
+		private LiteDB.ILiteCollection<Promo> Collection { get; set; }
 
         /// <summary>
         /// Returns the first promo stored, or null when there is none.

@@ -12,7 +12,7 @@ namespace Velrolia.CodyCross.DataMapper.Repository
         {
             Collection = session.Database.GetCollection<Puzzle>();
         }
-        private LiteDB.LiteCollection<Puzzle> Collection { get; set; }
+        private LiteDB.ILiteCollection<Puzzle> Collection { get; set; }
 
         public Puzzle GetPuzzle(Guid id)
         {

@@ -15,7 +15,7 @@ namespace Velrolia.CodyCross.DataMapper.Repository
 		{
 			Collection = session.Database.GetCollection<ScheduledAchievementTrack> ();
 		}
-		private LiteCollection<ScheduledAchievementTrack> Collection { get; set; }
+		private ILiteCollection<ScheduledAchievementTrack> Collection { get; set; }
 
 		public List<ScheduledAchievementTrack> FindAll ()
 		{

@@ -10,7 +10,7 @@ namespace Velrolia.CodyCross.DataMapper.Repository
         {
             Collection = session.Database.GetCollection<ScheduledClaimAdReward>();
         }
-        private LiteDB.LiteCollection<ScheduledClaimAdReward> Collection { get; set; }
+        private LiteDB.ILiteCollection<ScheduledClaimAdReward> Collection { get; set; }
 
         /// <summary>
         /// Picks an arbitrary stored reward claim, or null when none is pending.

@@ -11,7 +11,7 @@ namespace Velrolia.CodyCross.DataMapper.Repository
         {
             Collection = session.Database.GetCollection<ScheduledCompletarPackFase>();
         }
-        private LiteDB.LiteCollection<ScheduledCompletarPackFase> Collection { get; set; }
+        private LiteDB.ILiteCollection<ScheduledCompletarPackFase> Collection { get; set; }
 
         /// <summary>
         /// Returns null when no scheduled pack-phase completion has this id.

@@ -11,7 +11,7 @@ namespace Velrolia.CodyCross.DataMapper.Repository
         {
             Collection = session.Database.GetCollection<ScheduledConsumable>();
         }
-        private LiteDB.LiteCollection<ScheduledConsumable> Collection { get; set; }
+        private LiteDB.ILiteCollection<ScheduledConsumable> Collection { get; set; }
         
         public List<ScheduledConsumable> FindAll()
         {

@@ -16,7 +16,7 @@ namespace Velrolia.CodyCross.DataMapper.Repository
             Collection = session.Database.GetCollection<ScheduledDnaInfoTrack>();
         }
 
-        private LiteCollection<ScheduledDnaInfoTrack> Collection { get; set; }
+        private ILiteCollection<ScheduledDnaInfoTrack> Collection { get; set; }
 
         public List<ScheduledDnaInfoTrack> FindAll()
         {

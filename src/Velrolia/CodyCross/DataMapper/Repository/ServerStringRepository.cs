@@ -10,7 +10,7 @@ namespace Velrolia.CodyCross.DataMapper.Repository
         {
             Collection = session.Database.GetCollection<ServerString>();
         }
-        private LiteDB.LiteCollection<ServerString> Collection { get; set; }
+        private LiteDB.ILiteCollection<ServerString> Collection { get; set; }
 
         /// <summary>
         /// Server strings use their string key as document id; returns null for an unknown key.

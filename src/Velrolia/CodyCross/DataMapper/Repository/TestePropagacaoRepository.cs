@@ -8,7 +8,7 @@ namespace Velrolia.CodyCross.DataMapper.Repository
         {
             Collection = session.Database.GetCollection<TestePropagacao>();
         }
-        private LiteDB.LiteCollection<TestePropagacao> Collection { get; set; }
+        private LiteDB.ILiteCollection<TestePropagacao> Collection { get; set; }
 
         public TestePropagacao Get()
         {

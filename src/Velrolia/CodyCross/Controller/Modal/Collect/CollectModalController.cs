@@ -4,7 +4,6 @@ using Velrolia.CodyCross.Controller.Modal;
 using Velrolia.CodyCross.Controller.Sound;
 using Velrolia.CodyCross.Domain;
 using Velrolia.CodyCross.Service;
-using Velrolia.CodyCross.Service.Ad;
 using Velrolia.CodyCross.Util.Ad;
 using Velrolia.CodyCross.Util.Coroutine;
 using Velrolia.CodyCross.Util.Localizable;

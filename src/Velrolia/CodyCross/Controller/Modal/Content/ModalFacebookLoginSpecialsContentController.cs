@@ -5,7 +5,6 @@ using Velrolia.CodyCross.Service;
 using Velrolia.CodyCross.Controller.Modal;
 using Velrolia.CodyCross.Controller.Modal.Collect;
 using Velrolia.CodyCross.Controller.Loading;
-using Velrolia.CodyCross.Controller.Animation.Element;
 
 namespace Velrolia.CodyCross.Controller.Modal.Content
 {

@@ -8,6 +8,7 @@ using Velrolia.CodyCross.Util.Billing;
 using Velrolia.CodyCross.Util.Localizable;
 using UnityEngine;
 using UnityEngine.Purchasing;
+using Product = UnityEngine.Purchasing.Product;
 using UnityEngine.UI;
 
 namespace Velrolia.CodyCross.Controller.Modal.Subscription

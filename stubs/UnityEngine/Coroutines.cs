@@ -1,0 +1,104 @@
+// Stand-in for Unity's coroutine scheduler and yield instructions (virtual time).
+using System;
+using System.Collections;
+using System.Collections.Generic;
+using System.Linq;
+
+namespace UnityEngine
+{
+    public class YieldInstruction { }
+    public sealed class WaitForSeconds : YieldInstruction { internal float seconds; public WaitForSeconds(float seconds) { this.seconds = seconds; } }
+    public sealed class WaitForEndOfFrame : YieldInstruction { }
+    public sealed class WaitForFixedUpdate : YieldInstruction { }
+    public abstract class CustomYieldInstruction : IEnumerator
+    {
+        public abstract bool keepWaiting { get; }
+        public object Current => null;
+        public bool MoveNext() => keepWaiting;
+        public void Reset() { }
+    }
+
+    public class AsyncOperation : YieldInstruction
+    {
+        public bool isDone { get; internal set; }
+    }
+
+    public sealed class Coroutine : YieldInstruction
+    {
+        internal static readonly List<Coroutine> all = new List<Coroutine>();
+        readonly Behaviour owner;
+        readonly IEnumerator root;
+        readonly Stack<IEnumerator> stack = new Stack<IEnumerator>();
+        internal bool done;
+        int minFrame; bool endOfFrame; Func<bool> ready;
+
+        Coroutine(Behaviour owner, IEnumerator routine) { this.owner = owner; root = routine; stack.Push(routine); }
+
+        internal static Coroutine Start(MonoBehaviour owner, IEnumerator routine)
+        {
+            if (routine == null) return null;
+            if (!owner.gameObject.activeInHierarchy)
+            {
+                Debug.LogError($"Coroutine couldn't be started because the the game object '{owner.name}' is inactive!");
+                return null;
+            }
+            var co = new Coroutine(owner, routine);
+            all.Add(co);
+            co.Step();
+            return co;
+        }
+        internal static void Stop(Behaviour owner, IEnumerator routine)
+        {
+            foreach (var co in all.ToList()) if (co.owner == owner && (co.root == routine || co.stack.Contains(routine))) co.Finish();
+        }
+        internal static void StopAll(Behaviour owner)
+        {
+            foreach (var co in all.ToList()) if (co.owner == owner) co.Finish();
+        }
+        internal void Finish() { done = true; all.Remove(this); }
+
+        internal static void RunPhase(bool endPhase)
+        {
+            foreach (var co in all.ToList())
+            {
+                if (co.done) continue;
+                if (co.owner == null || !co.owner.gameObject.activeInHierarchy) { co.Finish(); continue; }
+                if (co.endOfFrame != endPhase || Engine.FrameCount < co.minFrame) continue;
+                bool go;
+                try { go = co.ready == null || co.ready(); }
+                catch (Exception e) { Debug.LogException(e); co.Finish(); continue; }
+                if (go) co.Step();
+            }
+        }
+
+        void Step()
+        {
+            while (!done)
+            {
+                IEnumerator top = stack.Peek();
+                bool moved;
+                try { moved = top.MoveNext(); }
+                catch (Exception e) { Debug.LogException(e); Finish(); return; }
+                if (done) return;
+                if (!moved)
+                {
+                    stack.Pop();
+                    if (stack.Count == 0) { Finish(); return; }
+                    continue;
+                }
+                object y = top.Current;
+                minFrame = Engine.FrameCount + 1; endOfFrame = false; ready = null;
+                switch (y)
+                {
+                    case WaitForSeconds w: float due = Time.time + w.seconds; ready = () => Time.time >= due - 1e-5f; break;
+                    case WaitForEndOfFrame _: endOfFrame = true; if (Engine.inFrame) minFrame = Engine.FrameCount; break;
+                    case AsyncOperation op: ready = () => op.isDone; break;
+                    case Coroutine c: ready = () => c.done; break;
+                    case CustomYieldInstruction ci: ready = () => !ci.keepWaiting; break;
+                    case IEnumerator nested: stack.Push(nested); continue;
+                }
+                return;
+            }
+        }
+    }
+}
