@@ -13,11 +13,8 @@ namespace UnityEngine
         public Transform transform => gameObject.transform;
         MissingReferenceException Missing() => new MissingReferenceException($"The object of type '{GetType().Name}' has been destroyed but you are still trying to access it.");
         public override string name { get => go?.name; set => gameObject.name = value; }
-        public string tag { get => gameObject.tag; set => gameObject.tag = value; }
         internal override bool IsAlive => !destroyed && go != null && !go.destroyed;
-        public bool CompareTag(string t) => gameObject.tag == t;
         public T GetComponent<T>() => gameObject.GetComponent<T>();
-        public Component GetComponent(Type type) => gameObject.GetComponent(type);
         public T[] GetComponents<T>() => gameObject.GetComponents<T>();
         public T GetComponentInChildren<T>(bool includeInactive = false) => GetComponentsInChildren<T>(includeInactive).FirstOrDefault();
         public T[] GetComponentsInChildren<T>(bool includeInactive = false)
@@ -125,7 +122,6 @@ namespace UnityEngine
             else if (gameObject.inWorld) Engine.roots.Add(gameObject);
         }
         List<Transform> Siblings => parentT != null ? parentT.children : null;
-        public int GetSiblingIndex() => Siblings?.IndexOf(this) ?? 0;
         public void SetSiblingIndex(int index)
         {
             var s = Siblings; if (s == null) return;

@@ -30,7 +30,7 @@ namespace UnityEngine
         readonly IEnumerator root;
         readonly Stack<IEnumerator> stack = new Stack<IEnumerator>();
         internal bool done;
-        int minFrame; bool endOfFrame; Func<bool> ready;
+        int minFrame; bool endOfFrame; Func<bool> ready; Coroutine waitsFor;
 
         Coroutine(Behaviour owner, IEnumerator routine) { this.owner = owner; root = routine; stack.Push(routine); }
 
@@ -57,17 +57,24 @@ namespace UnityEngine
         }
         internal void Finish() { done = true; all.Remove(this); }
 
+        // A coroutine waiting for another that ends during the pass resumes in the same pass, as in Unity.
         internal static void RunPhase(bool endPhase)
         {
-            foreach (var co in all.ToList())
+            var pass = all.ToList();
+            for (int i = 0; i < pass.Count; i++)
             {
+                var co = pass[i];
                 if (co.done) continue;
                 if (co.owner == null || !co.owner.gameObject.activeInHierarchy) { co.Finish(); continue; }
                 if (co.endOfFrame != endPhase || Engine.FrameCount < co.minFrame) continue;
                 bool go;
                 try { go = co.ready == null || co.ready(); }
                 catch (Exception e) { Debug.LogException(e); co.Finish(); continue; }
-                if (go) co.Step();
+                if (go)
+                {
+                    co.Step();
+                    if (co.done) pass.AddRange(all.Where(w => w.waitsFor == co && !pass.Skip(i + 1).Contains(w)));
+                }
             }
         }
 
@@ -87,13 +94,13 @@ namespace UnityEngine
                     continue;
                 }
                 object y = top.Current;
-                minFrame = Engine.FrameCount + 1; endOfFrame = false; ready = null;
+                minFrame = Engine.FrameCount + 1; endOfFrame = false; ready = null; waitsFor = null;
                 switch (y)
                 {
                     case WaitForSeconds w: float due = Time.time + w.seconds; ready = () => Time.time >= due - 1e-5f; break;
                     case WaitForEndOfFrame _: endOfFrame = true; if (Engine.inFrame) minFrame = Engine.FrameCount; break;
                     case AsyncOperation op: ready = () => op.isDone; break;
-                    case Coroutine c: ready = () => c.done; break;
+                    case Coroutine c: ready = () => c.done; waitsFor = c; break;
                     case CustomYieldInstruction ci: ready = () => !ci.keepWaiting; break;
                     case IEnumerator nested: stack.Push(nested); continue;
                 }

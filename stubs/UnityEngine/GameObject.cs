@@ -12,7 +12,6 @@ namespace UnityEngine
         // false for prefab templates and objects still being built: they get no messages.
         internal bool inWorld;
         public string tag { get; set; } = "Untagged";
-        public int layer { get; set; }
 
         public GameObject() : this("New Game Object") { }
         public GameObject(string name) : this(name, true) { }
@@ -33,7 +32,6 @@ namespace UnityEngine
         public bool activeSelf => activeSelfValue;
         internal bool ActiveChain => activeSelfValue && (transform.parent == null || transform.parent.gameObject.ActiveChain);
         public bool activeInHierarchy => inWorld && !destroyed && ActiveChain;
-        public bool CompareTag(string t) => tag == t;
 
         public void SetActive(bool value)
         {

@@ -145,9 +145,7 @@ namespace UnityEngine
     public sealed class ParticleSystem : Component
     {
         float startLifetime = 1, rateOverTime = 10, velocityX, forceX; Vector3 shapeScale = Vector3.one;
-        public bool isPlaying { get; private set; }
-        public void Play() => isPlaying = true;
-        public void Stop() => isPlaying = false;
+        public void Play() { }
         public MainModule main => new MainModule(this);
         public ShapeModule shape => new ShapeModule(this);
         public EmissionModule emission => new EmissionModule(this);

@@ -82,11 +82,7 @@ namespace UnityEngine.Networking
         public string text => bytes == null ? null : System.Text.Encoding.UTF8.GetString(bytes);
     }
     public sealed class DownloadHandlerBuffer : DownloadHandler { }
-
-    public class UnityWebRequestAsyncOperation : AsyncOperation
-    {
-        public UnityWebRequest webRequest { get; internal set; }
-    }
+    public class UnityWebRequestAsyncOperation : AsyncOperation { }
 
     public class UnityWebRequest : IDisposable
     {
@@ -99,7 +95,7 @@ namespace UnityEngine.Networking
 
         public UnityWebRequestAsyncOperation SendWebRequest()
         {
-            var op = new UnityWebRequestAsyncOperation { webRequest = this };
+            var op = new UnityWebRequestAsyncOperation();
             fetch = new Fetch(url, requestHeaders, f => { if (downloadHandler != null) downloadHandler.bytes = f.body; op.isDone = true; });
             return op;
         }
@@ -107,7 +103,6 @@ namespace UnityEngine.Networking
         public long responseCode => isDone ? fetch.code : 0;
         public string error => isDone ? fetch.error : null;
         public bool isNetworkError => isDone && fetch.networkError;
-        public bool isHttpError => isDone && fetch.code >= 400;
         public float downloadProgress => isDone ? 1 : 0;
         public string GetResponseHeader(string name) => isDone && fetch.headers.TryGetValue(name, out string v) ? v : null;
         public void Dispose() { }

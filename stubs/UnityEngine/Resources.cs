@@ -5,6 +5,7 @@
 //   Some.Namespace.RootController, UnityEngine.UI.Image      components of the root object (full or short type names)
 //   Header/BG/GroupName: UnityEngine.UI.Text                 a child path (intermediate objects created) and its components
 //   Cells/Cell1:                                             a child with no components
+//   !DeclineModal: SomeType                                  a child that starts inactive ("!" before its path)
 //   Anim: UnityEngine.Animator, SlotAnimationState@hide      a StateMachineBehaviour goes on the object's Animator,
 //                                                            for one state ("@state") or for all states (no "@")
 //   RootController.cells = Cells/Cell1, Cells/Cell2          binds a field (or settable property): array/list items, or one
@@ -13,7 +14,7 @@
 //                                                            paths ("." = root) giving the object, its transform or its
 //                                                            component of the element type (added if missing),
 //                                                            "@Prefabs/Other" for another prefab, or plain values
-//                                                            (strings, numbers, enum names).
+//                                                            (strings, numbers, enum names; no commas).
 // The root object is named after the file. Null serialized fields that nothing binds get placeholders (see Build.cs).
 // Non-prefab assets (Sprite, AudioClip, Texture2D, ...) load as blank objects named after the path's last part.
 using System;

@@ -207,9 +207,9 @@ namespace Velrolia.CodyCross.Controller
                         checkable.fixFunc.Invoke((bool isOk) => CheckIfNowOk(checkable, isOk));
                         return;
                     }
-                    // Progress counts entries already passed, so the bar tops out at (n-1)/n; with
-                    // 20 entries the last step shows 95%, not 100%.
-                    SetProgress((float)CurrentLaunchableBeingTested / (float)LaunchablesCount);
+                    // Progress counts the entries passed so far, this one included, so the last
+                    // step shows 100%.
+                    SetProgress((float)(CurrentLaunchableBeingTested + 1) / (float)LaunchablesCount);
                     CurrentLaunchableBeingTested++;
                 }
             }

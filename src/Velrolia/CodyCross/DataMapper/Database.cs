@@ -5,8 +5,9 @@ using LiteDB;
 namespace Velrolia.CodyCross.DataMapper
 {
     /// <summary>
-    /// Opens the database on construction; the caller owns it and must dispose it. The file is
-    /// shared, as Sessions open one each, some inside another or on worker threads.
+    /// Opens the database on construction; the caller owns it and must dispose it. All Databases of
+    /// one file share one open engine for the life of the process, as Sessions open one each, some
+    /// inside another, on worker threads, or read what another returned after it closed.
     /// </summary>
     public class Database : IDisposable
     {
@@ -16,8 +17,18 @@ namespace Velrolia.CodyCross.DataMapper
         public Database()
         {                 
             var path = string.Format("{0}/{1}", BaseService.APLICATION_PERSISTENT_DATA_PATH, BaseService.DATABASE_NAME);
-            LiteDatabase = new LiteDB.LiteDatabase(new ConnectionString(path) { Connection = ConnectionType.Shared }, Mapper);
+            lock (Engines)
+            {
+                if (!Engines.TryGetValue(path, out LiteDB.LiteDatabase engine))
+                {
+                    Engines[path] = engine = new LiteDB.LiteDatabase(path, Mapper);
+                    // Closed when the process ends, which writes out what is still queued.
+                    AppDomain.CurrentDomain.ProcessExit += (sender, args) => engine.Dispose();
+                }
+                LiteDatabase = engine;
+            }
         }
+        private static readonly System.Collections.Generic.Dictionary<string, LiteDB.LiteDatabase> Engines = new System.Collections.Generic.Dictionary<string, LiteDB.LiteDatabase>();
         public LiteDB.LiteDatabase LiteDatabase { get; private set; }
         
         /// <summary>
@@ -49,13 +60,15 @@ namespace Velrolia.CodyCross.DataMapper
             col.Delete(id);
         }
 
+        /// <summary>
+        /// The shared engine stays open for the next Database of the file.
+        /// </summary>
         public void Dispose()
         {            
-            LiteDatabase.Dispose();        
         }
 
         /// <summary>
-        /// Rolling back only closes the database.
+        /// Rolling back only disposes the Database.
         /// </summary>
         public void Rollback()
         {

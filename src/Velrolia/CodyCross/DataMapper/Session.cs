@@ -56,8 +56,8 @@ namespace Velrolia.CodyCross.DataMapper
     }
 
     /// <summary>
-    /// Starts a LiteDB transaction as soon as it is constructed. Until it ends, no other Session
-    /// may write on this thread: the shared file's Commit would drop that write.
+    /// Starts a LiteDB transaction as soon as it is constructed. Until it ends, other Sessions
+    /// write on this thread inside it.
     /// </summary>
     public class Transaction : IDisposable
     {

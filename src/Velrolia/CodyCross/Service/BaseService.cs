@@ -11,7 +11,8 @@ using UnityEngine;
 
 namespace Velrolia.CodyCross.Service {
 	public class BaseService {
-		private static string SERVER = "https://game-api.example/";
+		// The server is read from the GAME_SERVER setting where set; the placeholder stays the default.
+		private static string SERVER = Environment.GetEnvironmentVariable("GAME_SERVER") ?? "https://game-api.example/";
 
 		public static string APLICATION_PERSISTENT_DATA_PATH { get; private set; }
 		public static string DATABASE_NAME { get; private set; }

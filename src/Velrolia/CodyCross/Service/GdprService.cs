@@ -99,10 +99,11 @@ namespace Velrolia.CodyCross.Service
             {
                 // Delete and save run in one transaction so at most one consent record exists and
                 // a failure leaves none half-written.
-                using (session.BeginTransaction())
+                using (Transaction transaction = session.BeginTransaction())
                 {
                     session.DeleteAll<GdprConsent>();
                     session.Save(gdpr);
+                    transaction.Commit();
                 }
             }
 
