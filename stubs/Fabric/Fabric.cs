@@ -12,7 +12,7 @@ namespace Fabric.Crashlytics
         public static void SetKeyValue(string key, string value) => Debug.Log("[Crashlytics] key " + key + "=" + value);
         public static void SetUserIdentifier(string identifier) => Debug.Log("[Crashlytics] user " + identifier);
         public static void RecordCustomException(string name, string reason, string stackTraceString)
-            => Debug.Log("[Crashlytics] exception " + name + ": " + reason );
+            => Debug.Log("[Crashlytics] exception " + name + ": " + reason);
     }
 }
 
