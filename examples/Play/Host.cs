@@ -15,6 +15,7 @@ namespace Play
 	{
 		static readonly Assembly GameAssembly = typeof(GameManager).Assembly;
 		static bool startedServer;
+		const int ServerPort = 5150;
 
 		/// <summary>
 		/// Starts the game on its first scene: a scene of the table, or a component type opened as Unity
@@ -24,7 +25,18 @@ namespace Play
 		{
 			if (string.IsNullOrEmpty(Environment.GetEnvironmentVariable("GAME_SERVER")))
 			{
-				Environment.SetEnvironmentVariable("GAME_SERVER", GameServer.StandInServer.Start(0));
+				// A fixed port, so that the addresses a returning player keeps (the internet check's)
+				// still answer; any free one where it is taken.
+				string url;
+				try
+				{
+					url = GameServer.StandInServer.Start(ServerPort);
+				}
+				catch (System.Net.HttpListenerException)
+				{
+					url = GameServer.StandInServer.Start(0);
+				}
+				Environment.SetEnvironmentVariable("GAME_SERVER", url);
 				startedServer = true;
 			}
 			Scenes.Register(firstScene, FindType);
@@ -61,6 +73,8 @@ namespace Play
 				case "pause": Engine.Pause(true); break;
 				case "resume": Engine.Pause(false); break;
 				case "screen": Console.Write(Engine.Describe()); return true;
+				// uitest Class: runs that UITest class's tests through UITestRunner, one "[UITest] ... PASSED|FAILED" line each.
+				case "uitest": if (FindType(rest) is Type test) UITestRunner.Run(test); else Console.WriteLine("[host] no such type: " + rest); break;
 				case "quit": return false;
 				default: Console.WriteLine("[host] unknown command: " + words[0]); return true;
 			}
@@ -104,6 +118,8 @@ namespace Play
 		{
 			if (type.IsEnum) return Enum.Parse(type, text, true);
 			if (type == typeof(Guid)) return Guid.Parse(text);
+			// An object argument of a listener (e.g. a Text) is named: the active object of that name.
+			if (typeof(Component).IsAssignableFrom(type)) return GameObject.Find(text)?.GetComponent(type);
 			return System.Convert.ChangeType(text, type, CultureInfo.InvariantCulture);
 		}
 

@@ -31,6 +31,12 @@ namespace GameServer
 			Strings = (List<object>)Read("strings.json");
 			Countries = (List<object>)Read("countries.json");
 			Achievements = (List<object>)Read("achievements.json");
+			// The real list has a "world complete" achievement for each of the 28 worlds the game counts in English
+			// (the client counts claimable ones against that number): the file has the first two, the rest are made here.
+			for (int w = 3; w <= 28; w++)
+				Achievements.Add(new D { ["Identificador"] = $"achievement.world.[{w}]", ["Meta"] = 1L, ["CoinsReward"] = 20L, ["DisplayBeforeEarned"] = true,
+					["Nome"] = new D { ["en"] = "World " + w, ["pt"] = "Mundo " + w },
+					["Descricao"] = new D { ["en"] = $"Complete world {w}.", ["pt"] = $"Complete o mundo {w}." } });
 			Products = (List<object>)Read("products.json");
 			Promos = (List<object>)Read("promos.json");
 			Notifications = (List<object>)Read("notifications.json");

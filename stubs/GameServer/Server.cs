@@ -328,11 +328,15 @@ namespace GameServer
 			["player/respondermodalfeedback"] = (f, p) => new L(),
 			["product/purchase"] = (f, p) => One(new D { ["ComprouAlgo"] = false, ["Player"] = PR(p), ["Dna"] = p.Dna }),
 			["achievement/track"] = (f, p) => {
+				// An achievement that this call completes is flagged for the game's notification.
+				var done = Achievements(p, Loc(f)).Cast<D>().Where(a => (bool)a["Claimable"]).Select(a => a["Id"]).ToList();
 				foreach (string root in f.Items("identificadores"))
 					foreach (D a in Data.Achievements)
 						if ((string)a["Identificador"] == root || ((string)a["Identificador"]).StartsWith(root + "."))
 							p.AchievementCounts[(string)a["Identificador"]] = p.AchievementCounts.GetValueOrDefault((string)a["Identificador"]) + 1;
-				return Achievements(p, Loc(f));
+				var list = Achievements(p, Loc(f));
+				foreach (D a in list) a["ShowNotification"] = (bool)a["Claimable"] && !done.Contains(a["Id"]);
+				return list;
 			},
 			["achievement/claimreward"] = (f, p) => {
 				var a = Achievements(p, Loc(f)).Cast<D>().First(x => (string)x["Id"] == f.G("achievement").ToString());

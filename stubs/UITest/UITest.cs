@@ -111,6 +111,7 @@ public static class UITestRunner
             .Where(m => m.GetCustomAttributes(true).Any(a => a.GetType().Name == attribute)).ToArray();
         MethodInfo[] setUps = Marked("UISetUpAttribute"), tearDowns = Marked("UITearDownAttribute");
         var results = new List<UITestResult>();
+        if (Marked("UITestAttribute").Length == 0) Debug.Log("[UITest] " + testClass.Name + ": no [UITest] methods");
         foreach (MethodInfo method in Marked("UITestAttribute"))
         {
             bool done = false;
@@ -160,5 +161,5 @@ public static class UITestRunner
         }
     }
 
-    static string Describe(Exception e) => e.GetType().Name + ": " + e.Message;
+    static string Describe(Exception e) => e.GetType().Name + ": " + e.Message + " (" + e.StackTrace?.Split('\n')[0].Trim() + ")";
 }

@@ -1,5 +1,6 @@
 // Stand-in for Unity's JNI bridge (AndroidJavaObject/Class/Proxy): calls return defaults; UnityPlayer.currentActivity
-// is a non-null object whose calls return null/defaults.
+// is a non-null object whose calls return null/defaults, except the display and configuration objects, whose size fields
+// give the Screen's (widthPixels, heightPixels, smallestScreenWidthDp).
 using System;
 
 namespace UnityEngine
@@ -9,8 +10,11 @@ namespace UnityEngine
         internal readonly string className;
         public AndroidJavaObject(string className, params object[] args) { this.className = className; }
         public void Call(string methodName, params object[] args) { }
-        public T Call<T>(string methodName, params object[] args) => default;
-        public T Get<T>(string fieldName) => default;
+        static readonly string[] displayGetters = { "getWindowManager", "getDefaultDisplay", "getResources", "getConfiguration" };
+        public T Call<T>(string methodName, params object[] args) =>
+            typeof(T) == typeof(AndroidJavaObject) && Array.IndexOf(displayGetters, methodName) >= 0 ? (T)(object)new AndroidJavaObject(methodName) : default;
+        public T Get<T>(string fieldName) => typeof(T) != typeof(int) ? default : (T)(object)(fieldName == "widthPixels" ? Screen.width
+            : fieldName == "heightPixels" ? Screen.height : fieldName == "smallestScreenWidthDp" ? (int)(Math.Min(Screen.width, Screen.height) * 160 / Screen.dpi) : 0);
         public T GetStatic<T>(string fieldName) =>
             className == "com.unity3d.player.UnityPlayer" && fieldName == "currentActivity" && typeof(T) == typeof(AndroidJavaObject)
                 ? (T)(object)new AndroidJavaObject("android.app.Activity") : default;

@@ -136,20 +136,21 @@ namespace UnityEngine
     public sealed class GUILayoutOption { }
     public enum TextAnchor { UpperLeft, UpperCenter, UpperRight, MiddleLeft, MiddleCenter, MiddleRight, LowerLeft, LowerCenter, LowerRight }
 
-    // IMGUI: buttons return true once, in the frame after Engine.Gui(label); everything else draws nothing.
+    // IMGUI: buttons return true once, in the frame after Engine.Gui(label); buttons, boxes and labels are listed by Describe.
     public static class GUI
     {
-        internal static bool Pressed(string label) => Engine.guiThisFrame.Remove(label);
+        internal static bool Pressed(string label) { Engine.guiDrawn.Add("[" + label + "]"); return Engine.guiThisFrame.Remove(label); }
+        internal static void Draw(string text) => Engine.guiDrawn.Add("\"" + text + "\"");
         public static bool Button(Rect position, string text) => Pressed(text);
-        public static void Box(Rect position, string text) { }
-        public static void Label(Rect position, string text) { }
+        public static void Box(Rect position, string text) => Draw(text);
+        public static void Label(Rect position, string text) => Draw(text);
         public static string TextField(Rect position, string text) => text;
     }
 
     public static class GUILayout
     {
         public static bool Button(string text, params GUILayoutOption[] options) => GUI.Pressed(text);
-        public static void Box(string text, params GUILayoutOption[] options) { }
+        public static void Box(string text, params GUILayoutOption[] options) => GUI.Draw(text);
         public static void BeginVertical(params GUILayoutOption[] options) { }
         public static void EndVertical() { }
         public static void BeginHorizontal(params GUILayoutOption[] options) { }

@@ -30,7 +30,7 @@ namespace UnityEngine
         readonly IEnumerator root;
         readonly Stack<IEnumerator> stack = new Stack<IEnumerator>();
         internal bool done;
-        int minFrame; bool endOfFrame; Func<bool> ready; Coroutine waitsFor;
+        int minFrame; bool endOfFrame, load; Func<bool> ready; Coroutine waitsFor;
 
         Coroutine(Behaviour owner, IEnumerator routine) { this.owner = owner; root = routine; stack.Push(routine); }
 
@@ -58,7 +58,8 @@ namespace UnityEngine
         internal void Finish() { done = true; all.Remove(this); }
 
         // A coroutine waiting for another that ends during the pass resumes in the same pass, as in Unity.
-        internal static void RunPhase(bool endPhase)
+        // Waits for a Resources load resume in their own pass (loads=true) at the frame's start, before Start.
+        internal static void RunPhase(bool endPhase, bool loads = false)
         {
             var pass = all.ToList();
             for (int i = 0; i < pass.Count; i++)
@@ -66,7 +67,7 @@ namespace UnityEngine
                 var co = pass[i];
                 if (co.done) continue;
                 if (co.owner == null || !co.owner.gameObject.activeInHierarchy) { co.Finish(); continue; }
-                if (co.endOfFrame != endPhase || Engine.FrameCount < co.minFrame) continue;
+                if (co.endOfFrame != endPhase || co.load != loads || Engine.FrameCount < co.minFrame) continue;
                 bool go;
                 try { go = co.ready == null || co.ready(); }
                 catch (Exception e) { Debug.LogException(e); co.Finish(); continue; }
@@ -94,12 +95,12 @@ namespace UnityEngine
                     continue;
                 }
                 object y = top.Current;
-                minFrame = Engine.FrameCount + 1; endOfFrame = false; ready = null; waitsFor = null;
+                minFrame = Engine.FrameCount + 1; endOfFrame = load = false; ready = null; waitsFor = null;
                 switch (y)
                 {
                     case WaitForSeconds w: float due = Time.time + w.seconds; ready = () => Time.time >= due - 1e-5f; break;
                     case WaitForEndOfFrame _: endOfFrame = true; if (Engine.inFrame) minFrame = Engine.FrameCount; break;
-                    case AsyncOperation op: ready = () => op.isDone; break;
+                    case AsyncOperation op: ready = () => op.isDone; load = op is ResourceRequest; break;
                     case Coroutine c: ready = () => c.done; waitsFor = c; break;
                     case CustomYieldInstruction ci: ready = () => !ci.keepWaiting; break;
                     case IEnumerator nested: stack.Push(nested); continue;

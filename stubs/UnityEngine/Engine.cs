@@ -26,6 +26,7 @@ namespace UnityEngine
         internal static bool backThisFrame;
         static readonly List<string> guiPending = new List<string>();
         internal static readonly List<string> guiThisFrame = new List<string>();
+        internal static readonly List<string> guiDrawn = new List<string>();   // what the last OnGUI pass drew, for Describe
 
         public static readonly ConcurrentQueue<string> LogLines = new ConcurrentQueue<string>();
         public static event Action<string> Log;
@@ -72,11 +73,13 @@ namespace UnityEngine
             {
                 if (pendingScene != null) SceneManagement.SceneManager.Build(pendingScene);
                 for (int n = posted.Count; n > 0 && posted.TryDequeue(out var a); n--) Guard(a);
+                Coroutine.RunPhase(false, true);   // finished Resources loads are taken in early in the frame, as Unity's EarlyUpdate does
                 foreach (var b in live.ToList()) if (b.enabledState && !b.started && !b.destroyed) { b.started = true; Send(b, "Start"); }
                 Coroutine.RunPhase(false);
                 Each("Update");
                 Guard(() => OnFrame?.Invoke(dt));
                 Each("LateUpdate");
+                guiDrawn.Clear();
                 Each("OnGUI");
                 Coroutine.RunPhase(true);
                 foreach (var d in destroys.ToList()) if (d.due <= Time.time) { destroys.Remove(d); DestroyNow(d.obj); }
@@ -191,9 +194,13 @@ namespace UnityEngine
 
         // Clicks the active object with that name: pointer down, up and click go to the first object
         // (it or a parent) that handles each (Button, Toggle, EventTrigger, IPointer*Handler components).
+        // "Name#2" taps the second active object of that name (copies of one prefab share their name).
         public static bool Tap(string objectName)
         {
-            GameObject go = GameObject.Find(objectName);
+            int hash = objectName.LastIndexOf('#');
+            GameObject go = hash > 0 && int.TryParse(objectName.Substring(hash + 1), out int n)
+                ? AllLiveObjects().Where(g => g.activeInHierarchy && g.name == objectName.Substring(0, hash)).ElementAtOrDefault(n - 1)
+                : GameObject.Find(objectName);
             if (go == null) return false;
             var data = new PointerEventData(EventSystem.current) { pointerPress = go };
             bool handled = false;
@@ -234,11 +241,13 @@ namespace UnityEngine
                 {
                     if (c is Text tx && !c.destroyed) sb.Append(" \"").Append(tx.text).Append('"');
                     else if (c is TMPro.TMP_Text tm && !c.destroyed) sb.Append(" \"").Append(tm.text).Append('"');
+                    else if (c is Toggle tg && !c.destroyed) sb.Append(tg.isOn ? " (on)" : " (off)");
                 }
                 sb.Append('\n');
                 foreach (var ch in t.children.ToList()) Walk(ch, depth + 1);
             }
             foreach (var r in roots.ToList()) Walk(r.transform, 0);
+            foreach (string s in guiDrawn) sb.Append("(IMGUI) ").Append(s).Append('\n');
             return sb.ToString();
         }
 
@@ -249,7 +258,7 @@ namespace UnityEngine
             Resources.cache.Clear();
             roots.Clear(); live.Clear(); destroys.Clear(); posted.Clear(); Coroutine.all.Clear();
             pendingScene = null; pendingSceneOp = null; SceneManagement.SceneManager.current = null;
-            backPending = backThisFrame = false; guiPending.Clear(); guiThisFrame.Clear();
+            backPending = backThisFrame = false; guiPending.Clear(); guiThisFrame.Clear(); guiDrawn.Clear();
             Time.time = 0; Time.deltaTime = 0; FrameCount = 0; QuitRequested = false;
             PlayerPrefs.Forget(); Application.dataPath = null; EventSystem.current = null;
             while (LogLines.TryDequeue(out _)) { }

@@ -113,9 +113,11 @@ namespace UnityEngine
     }
 
     // SetTrigger/Play enter a state named after the trigger; it exits (OnStateExit) after StateLength of virtual time
-    // or when another state is entered. Behaviours attach to all states or to one state name.
+    // or when another state is entered. Behaviours attach to all states or to one state name. Animation events (clip
+    // data, bound in a prefab as "state:Method" items) call Method on the object's behaviours when that state's clip ends.
     public class Animator : Behaviour
     {
+        public List<string> events = new List<string>();
         public const float StateLength = 0.5f;
         readonly List<(StateMachineBehaviour b, string state)> behaviours = new List<(StateMachineBehaviour, string)>();
         string state; float enteredAt; bool exitPending;
@@ -138,7 +140,14 @@ namespace UnityEngine
             foreach (var (b, s) in behaviours.ToList()) if (s == null || s == state) Call(() => b.OnStateExit(this, GetCurrentAnimatorStateInfo(0), 0));
         }
         static void Call(Action a) { try { a(); } catch (Exception e) { Debug.LogException(e); } }
-        void Update() { if (exitPending && Time.time - enteredAt >= StateLength - 1e-4f) Exit(); }
+        void Update()
+        {
+            if (!exitPending || Time.time - enteredAt < StateLength - 1e-4f) return;
+            string ended = state;
+            Exit();
+            foreach (string[] e in events.Select(x => x.Split(':')).Where(x => x[0] == ended).ToList())
+                foreach (var b in gameObject.GetComponents<MonoBehaviour>()) Engine.Send(b, e[1]);
+        }
     }
 
     // Modules are views whose setters write through to the system, as in Unity.

@@ -1,5 +1,5 @@
 // Stand-in for Unity's WWW, WWWForm and UnityEngine.Networking.UnityWebRequest: real HTTP through HttpClient, and file
-// reads for file:// URLs or plain paths (response code 0). The work is registered with Engine so frames wait for it.
+// reads for file:// URLs or plain paths (response code 0; a folder reads as the zip of its files). The work is registered with Engine so frames wait for it.
 using System;
 using System.Collections.Generic;
 using System.IO;
@@ -25,8 +25,12 @@ namespace UnityEngine
                     if (!url.StartsWith("http://", StringComparison.OrdinalIgnoreCase) && !url.StartsWith("https://", StringComparison.OrdinalIgnoreCase))
                     {
                         string path = url.StartsWith("file://", StringComparison.OrdinalIgnoreCase) ? new Uri(url).LocalPath : url;
-                        body = File.ReadAllBytes(path);
+                        // A folder is an asset bundle shipped as plain files: it reads as their zip, the bundle form.
+                        if (Directory.Exists(path)) { var zip = new MemoryStream(); System.IO.Compression.ZipFile.CreateFromDirectory(path, zip); body = zip.ToArray(); }
+                        else body = File.ReadAllBytes(path);
                     }
+                    // The device is online: the connectivity probe the game falls back to answers here, as Google would.
+                    else if (url == "https://google.com/generate_204") code = 204;
                     else
                     {
                         var req = new HttpRequestMessage(HttpMethod.Get, url);

@@ -34,7 +34,8 @@ namespace UnityEngine
         public static void DontDestroyOnLoad(Object target)
         {
             GameObject go = target as GameObject ?? (target as Component)?.gameObject;
-            if (go != null) go.transform.root.gameObject.dontDestroy = true;
+            // As in Unity, only a root object is kept; for an object under another the call does nothing.
+            if (go != null && go.transform.parent == null) go.dontDestroy = true;
         }
 
         public static T Instantiate<T>(T original) where T : Object => (T)Instantiator.Clone(original, null, false, null);

@@ -13,7 +13,8 @@
 //                                                            (else the first of that type in the tree); items are child
 //                                                            paths ("." = root) giving the object, its transform or its
 //                                                            component of the element type (added if missing),
-//                                                            "@Prefabs/Other" for another prefab, or plain values
+//                                                            "@Prefabs/Other" for another prefab, "#Tag" (scene table
+//                                                            only) for the scene's root of that tag, or plain values
 //                                                            (strings, numbers, enum names; no commas).
 // The root object is named after the file. Null serialized fields that nothing binds get placeholders (see Build.cs).
 // Non-prefab assets (Sprite, AudioClip, Texture2D, ...) load as blank objects named after the path's last part.

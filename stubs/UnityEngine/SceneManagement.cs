@@ -33,7 +33,11 @@ namespace UnityEngine.SceneManagement
             }
             foreach (GameObject g in Engine.roots.ToList()) if (!g.dontDestroy) Engine.DestroyNow(g);
             current = sceneName;
-            foreach (GameObject g in roots.Select(r => Builder.Build(r.spec)).ToList()) Engine.GoLive(g);
+            // Roots that others name as "#Tag" are built first, so that those items find them.
+            Builder.sceneRoots.Clear();
+            var built = roots.OrderBy(r => roots.Any(o => o.spec.binds.Any(b => b.items.Contains("#" + r.spec.tag))) ? 0 : 1)
+                .ToDictionary(r => r, r => { GameObject g = Builder.Build(r.spec); Builder.sceneRoots.Add(g); return g; });
+            foreach (SceneRoot r in roots) Engine.GoLive(built[r]);
             if (op != null) op.isDone = true;
         }
     }

@@ -41,7 +41,9 @@ namespace Velrolia.CodyCross.Controller.Map
             // The world position is set first, then read back in local space, so the quadrant
             // checks below are relative to the parent's centre.
             point = bubble.localPosition;
-            Text txt = bubble.GetComponentInChildren<Text>();
+            // The hint is still inactive here (Hide deactivates it), so its text is looked up
+            // among inactive children too.
+            Text txt = bubble.GetComponentInChildren<Text>(true);
             RectTransform txtTransform = txt.GetComponent<RectTransform>();
             bool rotateX = false;
             bool rotateY = false;

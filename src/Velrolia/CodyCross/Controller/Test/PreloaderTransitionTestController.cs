@@ -41,7 +41,7 @@ namespace Velrolia.CodyCross.Controller.Test
             // Two seconds stands in for a load, leaving the preloader on screen.
             yield return new WaitForSeconds(2);
 
-            PreloaderController.Instance.Hide();
+            PreloaderController.Instance.Hide(null);
         }
 
     }
