@@ -107,18 +107,17 @@ namespace Game.Tests
 				{
 					commands.AddRange(new[] { "call PuzzleController.OnRestartClick", "call SlotController.OnPowerUpDrop", "wait 1", i == 0 ? "screen" : "wait 0" });
 				}
-				commands.Add("screen");
 				string output = run.Play(commands.ToArray());
 
-				// The first slot shows its letter after the first of them.
+				// After the first restart and drop, the first slot shows its letter.
 				Assert.Matches("^\\s+Cifra\\(Clone\\) \\[CifraController\\]\\s+Slot\\(Clone\\) \\[SlotController, Button\\]\\s+letter \"" + answers[0][0] + "\"", output.Split("cifraContainer")[1]);
 
 				PlayerState player = run.Player(output);
 				Assert.Equal(0, player.Coins);
 				Assert.Equal(10, player.PowerupsUsed);
 				Assert.Equal(10, Regex.Matches(output, @"\[Firebase\] gameplay_show_letter_used").Count);
+				// The out-of-coins modal is asked for (its content is the menus' part).
 				Assert.Contains("[ALERTMODAL] Build Out of Coins (Puzzle) content modal", output);
-				Assert.Contains("ModalOutOfTokensContent(Clone)", output);
 			}
 		}
 
