@@ -147,14 +147,24 @@ namespace Play
 			Add("Puzzle", Menus());
 		}
 
+		/// <summary>
+		/// PuzzlePackCollection: the page of pack collections and the subscribe offer (a file of the
+		/// prefab syntax: it binds the row prefabs), under the menus.
+		/// </summary>
 		static void PuzzlePackCollection()
 		{
-			Add("PuzzlePackCollection", Controller(typeof(PuzzlePackCollectionSceneController)));
+			Add("PuzzlePackCollection", SceneRoot.FromPrefab("Prefabs/PuzzlePack/PuzzlePackCollectionScene", "SceneController"));
+			Add("PuzzlePackCollection", Menus());
 		}
 
+		/// <summary>
+		/// PuzzlePack: one pack's grid of puzzles, its bottom buttons and the pack-complete modal (a file
+		/// of the prefab syntax), under the menus.
+		/// </summary>
 		static void PuzzlePack()
 		{
-			Add("PuzzlePack", Controller(typeof(PuzzlePackSceneController)));
+			Add("PuzzlePack", SceneRoot.FromPrefab("Prefabs/PuzzlePack/PuzzlePackScene", "SceneController"));
+			Add("PuzzlePack", Menus());
 		}
 
 		/// <summary>

@@ -1,7 +1,8 @@
 // Stand-in for the Facebook SDK (Facebook.Unity) as sign-in: init succeeds, login gives a stand-in token
 // for user 10000000001, graph calls answer from stand-in profiles (the user and two friends the game
 // server stand-in knows) with the fields asked (picture URLs point at the game server's img/ route),
-// share and invites succeed, no app link. Results come through the frame loop (Engine.Post).
+// share and invites succeed, no app link. Results come through the frame loop (Engine.Post). As the SDK
+// caches its token on the device, a login stays until LogOut: a file in Application.persistentDataPath.
 using System;
 using System.Collections.Generic;
 using System.Linq;
@@ -61,9 +62,12 @@ namespace Facebook.Unity
         static void Answer<T>(FacebookDelegate<T> callback, Result r) where T : IResult
             => Engine.Post(() => callback?.Invoke((T)(IResult)r));
 
+        static string SessionFile => System.IO.Path.Combine(Application.persistentDataPath, "facebook-session");
+
         public static void Init(InitDelegate onInitComplete)
         {
             IsInitialized = true;
+            if (System.IO.File.Exists(SessionFile)) AccessToken.CurrentAccessToken = new AccessToken(System.IO.File.ReadAllText(SessionFile));
             Engine.Post(() => onInitComplete?.Invoke());
         }
 
@@ -74,12 +78,17 @@ namespace Facebook.Unity
             Engine.Post(() =>
             {
                 AccessToken.CurrentAccessToken = new AccessToken(UserId);
+                System.IO.File.WriteAllText(SessionFile, UserId);
                 var r = new Result(new Dictionary<string, object> { { "user_id", UserId }, { "access_token", AccessToken.CurrentAccessToken.TokenString } }) { AccessToken = AccessToken.CurrentAccessToken };
                 callback?.Invoke(r);
             });
         }
 
-        public static void LogOut() => AccessToken.CurrentAccessToken = null;
+        public static void LogOut()
+        {
+            AccessToken.CurrentAccessToken = null;
+            System.IO.File.Delete(SessionFile);
+        }
 
         // "/me?fields=...", "/<id>/picture?...&redirect=false", "me/friends?fields=...".
         public static void API(string query, HttpMethod method, FacebookDelegate<IGraphResult> callback = null, IDictionary<string, string> formData = null)

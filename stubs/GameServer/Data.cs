@@ -18,7 +18,7 @@ namespace GameServer
 	{
 		public static string Dir;
 		public static List<object> Languages, Strings, Countries, Achievements, Products, Promos, Notifications;
-		public static D Config, AdOn, NewPlayer;
+		public static D Config, AdOn, NewPlayer, Friends;   // Friends: the Facebook stand-in's friends' progress by id
 		public static readonly Dictionary<string, List<D>> Mundos = new();      // locale -> worlds 1..N
 		public static readonly Dictionary<string, List<D>> Packs = new();       // locale -> packs
 		public static readonly Dictionary<string, D> Collections = new();       // locale -> its pack collection
@@ -43,6 +43,7 @@ namespace GameServer
 			Config = (D)Read("config.json");
 			AdOn = (D)Read("ad-on.json");
 			NewPlayer = (D)Read("player.json");
+			Friends = (D)Read("friends.json");
 			var content = (D)Read("puzzles.json");
 			foreach (D language in Languages)
 			{
@@ -70,9 +71,9 @@ namespace GameServer
 							fase["Indice"] = (long)f;
 							return (object)fase;
 						}).ToList() }).ToList() }).ToList();
-				// Two packs, each with a free stage and a locked one.
+				// Two packs, each with a free stage and a locked one; the second pack is locked as a whole.
 				Packs[loc] = ((List<object>)c["packs"]).Cast<string>().Select((nome, k) => new D {
-					["Id"] = Id($"pack/{loc}/{k + 1}").ToString(), ["Nome"] = nome, ["NomeCurto"] = nome, ["Novo"] = k == 1,
+					["Id"] = Id($"pack/{loc}/{k + 1}").ToString(), ["Nome"] = nome, ["NomeCurto"] = nome, ["Novo"] = k == 1, ["Travado"] = k == 1,
 					["BadgeUrl"] = "{base}img/pack-badge", ["IconeUrl"] = $"{{base}}img/pack{k + 1}",
 					["IconeGrandeUrl"] = $"{{base}}img/pack{k + 1}-large",
 					["Fases"] = Enumerable.Range(0, 2).Select(f => {
@@ -86,7 +87,7 @@ namespace GameServer
 					["BadgeUrl"] = "{base}img/collection-badge",
 					["Packs"] = Packs[loc].Select(p => (object)new D {
 						["Id"] = p["Id"], ["Nome"] = p["Nome"], ["NomeCurto"] = p["NomeCurto"], ["Novo"] = p["Novo"],
-						["BadgeUrl"] = p["BadgeUrl"], ["IconeUrl"] = p["IconeUrl"], ["IconeGrandeUrl"] = p["IconeGrandeUrl"],
+						["BadgeUrl"] = p["BadgeUrl"], ["IconeUrl"] = p["IconeUrl"], ["IconeGrandeUrl"] = p["IconeGrandeUrl"], ["Travado"] = p["Travado"],
 						["FasesCount"] = (long)((List<object>)p["Fases"]).Count }).ToList() };
 			}
 		}

@@ -52,9 +52,9 @@ namespace GameServer
 
 		public static string BaseUrl { get; private set; }
 
-		// Test controls: the players (fields are writable), and the ad sections (data/ad-on.json when on).
+		// Test controls: the players (fields are writable), and the ad sections (data/ad-on.json when on, the default).
 		public static List<PlayerState> Players { get { lock (State.Gate) return State.All; } }
-		public static bool AdsOn { get; set; }
+		public static bool AdsOn { get; set; } = true;
 		public static IReadOnlyDictionary<Guid, D> Puzzles => Data.Puzzles;
 
 		public static string Start(int port = 0)
@@ -218,6 +218,10 @@ namespace GameServer
 			["Active"] = true, ["PlayersAccepted"] = p.InvitesAccepted, ["HasInvitedReward"] = p.InvitedRewardDue,
 			["Url"] = "{base}invite?invite=" + p.Id.ToString("N") };
 
+		// A friend who plays on no device here: the progress of data/friends.json, if any.
+		static Progress Friend(string id) => Data.Friends.TryGetValue(id, out var o) && o is D g ? new Progress {
+			Mundo = Convert.ToInt32(g["Mundo"]), GrupoDeFases = Convert.ToInt32(g["GrupoDeFases"]), Fases = ((L)g["Fases"]).Select(Convert.ToInt32).ToList() } : new Progress();
+
 		static L AddCoins(PlayerState p, int coins)
 		{
 			p.Coins += coins;
@@ -346,7 +350,7 @@ namespace GameServer
 				return One(new D { ["Achievements"] = Achievements(p, Loc(f)), ["Player"] = PR(p) });
 			},
 			["facebook/friends"] = (f, p) => f.Items("facebookIds").Select(id => (object)new D {
-				["FacebookId"] = id, ["Progresso"] = Prog(State.ByFacebook(id)?.ProgressIn(Lang(Loc(f))) ?? new Progress(), Loc(f)) }).ToList(),
+				["FacebookId"] = id, ["Progresso"] = Prog(State.ByFacebook(id)?.ProgressIn(Lang(Loc(f))) ?? Friend(id), Loc(f)) }).ToList(),
 			["ad/claim"] = (f, p) => AddCoins(p, f.I("coins")),
 			["ad/claimddr"] = (f, p) => AddCoins(p, p.DailyRewardAmount),
 			["ad/claimft"] = (f, p) => AddCoins(p, Convert.ToInt32(((D)Ad["FreeTokens"])["Nrt"])),

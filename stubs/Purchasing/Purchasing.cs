@@ -115,7 +115,12 @@ namespace UnityEngine.Purchasing
         {
             bool approve = ApproveNextPurchase;
             ApproveNextPurchase = false;
-            if (!approve) { Engine.Post(() => listener.OnPurchaseFailed(product, PurchaseFailureReason.PaymentDeclined)); return; }
+            if (!approve)
+            {
+                Debug.Log("[Purchasing] " + product.definition.id + ": payment declined");
+                Engine.Post(() => listener.OnPurchaseFailed(product, PurchaseFailureReason.PaymentDeclined));
+                return;
+            }
             string order = "GPA.0000-0000-0000-" + (++orders).ToString("D5");
             string data = Json(new Dictionary<string, object> {
                 { "orderId", order }, { "packageName", "stand.in.store" }, { "productId", product.definition.id },

@@ -1,6 +1,7 @@
 // Stand-in for VoxelBusters Native Plugins (VoxelBusters.NativePlugins): local notifications are kept in a
-// list (NotificationService.Scheduled, for tests), the review prompt only logs, and WebView keeps its
-// frame and visibility, loads nothing and reports the load finished on the next frame.
+// list (NotificationService.Scheduled, for tests; each scheduling and cancelling logs a line), the review
+// prompt only logs, and WebView keeps its frame and visibility, loads nothing and reports the load finished
+// on the next frame.
 using System;
 using System.Collections;
 using System.Collections.Generic;
@@ -55,10 +56,15 @@ namespace VoxelBusters.NativePlugins
         {
             notification.id = "local-" + ++next;
             scheduled.Add(notification);
+            Debug.Log($"[Notification] scheduled {notification.id} at {notification.FireDate:yyyy-MM-dd HH:mm}: {notification.AndroidProperties?.ContentTitle} | {notification.AlertBody}");
             return notification.id;
         }
         public void CancelLocalNotification(string notificationID) => scheduled.RemoveAll(n => n.id == notificationID);
-        public void CancelAllLocalNotification() => scheduled.Clear();
+        public void CancelAllLocalNotification()
+        {
+            Debug.Log($"[Notification] cancelled all ({scheduled.Count})");
+            scheduled.Clear();
+        }
 
         // As on Android, registering (with any types) leaves alerts, badges and sounds enabled.
         public void RegisterNotificationTypes(NotificationType types) => enabled = NotificationType.Alert | NotificationType.Badge | NotificationType.Sound;

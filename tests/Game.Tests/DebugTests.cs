@@ -23,7 +23,7 @@ namespace Game.Tests
 		}
 
 		[Fact]
-		public void MapTestsRunThroughTheRunnerFromTheMapAndOpenTheAchievements()
+		public void MapTestsRunThroughTheRunnerFromTheMapAndReportEachResult()
 		{
 			using (var run = new GameRun())
 			{
@@ -31,7 +31,7 @@ namespace Game.Tests
 				string output = run.Play("wait 10", "call HomeSceneController.GoToMapScene", "wait 10", "uitest MapTests");
 
 				Assert.Equal(3, Regex.Matches(output, @"\[UITest\] MapTests\.\w+ (PASSED|FAILED)").Count);
-				Assert.Contains("[UITest] MapTests.AbreAchievementMenuSuperiorMapa PASSED", output);
+				Assert.Contains("[UITest] MapTests.VeModalFacebookLogin PASSED", output);
 			}
 		}
 	}
