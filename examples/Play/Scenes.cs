@@ -19,6 +19,23 @@ using Velrolia.CodyCross.Service;
 
 namespace Play
 {
+	/// <summary>
+	/// The scene controller of a scene that holds only a test component.
+	/// </summary>
+	sealed class TestSceneController : SceneController<TestSceneController.Data>
+	{
+		public sealed class Data : GameManager.SceneData
+		{
+			public Data() : base("")
+			{
+			}
+		}
+
+		public override void Init(Data data)
+		{
+		}
+	}
+
 	static class Scenes
 	{
 		static readonly Dictionary<string, List<SceneRoot>> table = new Dictionary<string, List<SceneRoot>>();
@@ -49,9 +66,15 @@ namespace Play
 			ParallaxImageTest();
 			GraphicTest();
 			Type component = table.ContainsKey(firstScene) ? null : findType(firstScene);
-			if (component != null)
+			if (component != null && typeof(SceneController).IsAssignableFrom(component))
 			{
-				Add(firstScene, new SceneRoot(component.Name, typeof(SceneController).IsAssignableFrom(component) ? "SceneController" : null, component));
+				Add(firstScene, new SceneRoot(component.Name, "SceneController", component));
+			}
+			else if (component != null)
+			{
+				// A test component's scene still has a scene controller for the GameManager to find, as
+				// the test scenes of the table have.
+				Add(firstScene, new SceneRoot(component.Name, null, component), Controller(typeof(TestSceneController)));
 			}
 			Add(firstScene, Managers());
 			foreach (var scene in table)
@@ -233,7 +256,7 @@ namespace Play
 				.Set("FacebookLogin.Greeting", "Greeting")
 				.Set("FacebookLogin.ProfilePicture", "ProfilePicture")
 				.Set("FacebookLoad.Greeting", "Greeting")
-				.Set("FacebookLoad.ProfilePicture", "ProfilePicture"));
+				.Set("FacebookLoad.ProfilePicture", "ProfilePicture"), Controller(typeof(TestSceneController)));
 		}
 
 		/// <summary>
@@ -248,7 +271,7 @@ namespace Play
 			{
 				creator.Set("ParticleCreator." + particle, "@Prefabs/Test/Particle");
 			}
-			Add("ParticleCreator", creator, new SceneRoot("ParticleCamera", null, typeof(ParticleCamera)).Set("Camera.orthographic", "true"));
+			Add("ParticleCreator", creator, new SceneRoot("ParticleCamera", null, typeof(ParticleCamera)).Set("Camera.orthographic", "true"), Controller(typeof(TestSceneController)));
 		}
 
 		/// <summary>
@@ -258,7 +281,7 @@ namespace Play
 		static void ParallaxImageTest()
 		{
 			Add("ParallaxImageHelper", new SceneRoot("ParallaxImage", null, typeof(Image), typeof(ProgrammableParallaxImage), typeof(ParallaxImageHelper))
-				.Set("Image.sprite", "parallax_layer"));
+				.Set("Image.sprite", "parallax_layer"), Controller(typeof(TestSceneController)));
 		}
 
 		/// <summary>
@@ -266,7 +289,7 @@ namespace Play
 		/// </summary>
 		static void GraphicTest()
 		{
-			Add("GraphicTestController", new SceneRoot("GraphicTestController", null, typeof(GraphicTestController)).Child("bg", typeof(Canvas), typeof(Image)));
+			Add("GraphicTestController", new SceneRoot("GraphicTestController", null, typeof(GraphicTestController)).Child("bg", typeof(Canvas), typeof(Image)), Controller(typeof(TestSceneController)));
 		}
 
 		static void Add(string name, params SceneRoot[] roots)

@@ -114,5 +114,19 @@ namespace Game.Tests
 				Assert.Equal(150, player.Coins);
 			}
 		}
+
+		[Fact]
+		public void ScratchGoogler()
+		{
+			using (var run = new GameRun())
+			{
+				PlayerState player = FirstRun(run);
+				player.Dna["Gl"] = true;
+				string output = run.Play("wait 10", "call HomeSceneController.OnBtnPlayClickNoPacks", "wait 10",
+					"call MapSceneController.OnPlayButton " + Data.Id("puzzle/en/1/0/1") + " 0 1", "wait 12", "screen", "call GooglerOfferController.OnWatchClick", "wait 5", "screen",
+					"call AdService.ScheduleClaimAdReward PUZZLE_FINISH 7", "call AdService.ScheduleClaimAdReward FREE_TOKENS 0", "call AdService.ClaimScheduledAdRewards", "wait 3");
+				System.IO.File.WriteAllText("/tmp/ads-scratch.txt", output + "\nCOINS " + player.Coins);
+			}
+		}
 	}
 }

@@ -23,7 +23,7 @@ namespace Game.Tests
 		}
 
 		[Fact]
-		public void MapTestsRunThroughTheRunnerFromTheMapAndReportEachResult()
+		public void MapTestsRunThroughTheRunnerFromTheMapAndOpenTheAchievements()
 		{
 			using (var run = new GameRun())
 			{
@@ -32,6 +32,7 @@ namespace Game.Tests
 
 				Assert.Equal(3, Regex.Matches(output, @"\[UITest\] MapTests\.\w+ (PASSED|FAILED)").Count);
 				Assert.Contains("[UITest] MapTests.VeModalFacebookLogin PASSED", output);
+				Assert.Contains("[UITest] MapTests.AbreAchievementMenuSuperiorMapa PASSED", output);
 			}
 		}
 	}
