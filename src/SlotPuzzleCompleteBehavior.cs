@@ -1,6 +1,4 @@
 using DG.Tweening;
-using Velrolia.CodyCross.Extensions;
-using Velrolia.CodyCross.Util.Coroutine;
 using UnityEngine;
 
 /// <summary>

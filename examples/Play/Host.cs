@@ -83,13 +83,17 @@ namespace Play
 		}
 
 		/// <summary>
-		/// call Type.Method [arg…]: a public method of the first active component of that type, as a
-		/// button's listener in a scene calls it; a static method where the type is no component.
+		/// call Type[#n].Method [arg…]: a public method of the first (or n-th) active component of that
+		/// type, as a button's listener in a scene calls it; a static method where the type is no
+		/// component.
 		/// </summary>
 		static void Call(string[] words)
 		{
 			int dot = words.Length > 0 ? words[0].LastIndexOf('.') : -1;
-			Type type = dot > 0 ? FindType(words[0].Substring(0, dot)) : null;
+			// Type#n: the n-th active component of the type, as `tap Name#n` taps the n-th object.
+			string[] typeAndIndex = dot > 0 ? words[0].Substring(0, dot).Split('#') : new string[1];
+			int index = typeAndIndex.Length > 1 ? int.Parse(typeAndIndex[1]) : 1;
+			Type type = dot > 0 ? FindType(typeAndIndex[0]) : null;
 			if (type == null) { Console.WriteLine("[host] no such type: " + (words.Length > 0 ? words[0] : "")); return; }
 			string name = words[0].Substring(dot + 1);
 			string[] args = words.Skip(1).ToArray();
@@ -99,7 +103,7 @@ namespace Play
 			object target = null;
 			if (!method.IsStatic)
 			{
-				target = UnityEngine.Object.FindObjectsOfType(type).FirstOrDefault();
+				target = UnityEngine.Object.FindObjectsOfType(type).ElementAtOrDefault(index - 1);
 				if (target == null) { Console.WriteLine("[host] no active " + type.Name); return; }
 			}
 			ParameterInfo[] parameters = method.GetParameters();

@@ -116,16 +116,31 @@ namespace Game.Tests
 		}
 
 		[Fact]
-		public void ScratchGoogler()
+		public void AGooglerIsOfferedAVideoAtAPuzzlesStartAndItsTokensReachTheServer()
 		{
 			using (var run = new GameRun())
 			{
 				PlayerState player = FirstRun(run);
 				player.Dna["Gl"] = true;
-				string output = run.Play("wait 10", "call HomeSceneController.OnBtnPlayClickNoPacks", "wait 10",
-					"call MapSceneController.OnPlayButton " + Data.Id("puzzle/en/1/0/1") + " 0 1", "wait 12", "screen", "call GooglerOfferController.OnWatchClick", "wait 5", "screen",
-					"call AdService.ScheduleClaimAdReward PUZZLE_FINISH 7", "call AdService.ScheduleClaimAdReward FREE_TOKENS 0", "call AdService.ClaimScheduledAdRewards", "wait 3");
-				System.IO.File.WriteAllText("/tmp/ads-scratch.txt", output + "\nCOINS " + player.Coins);
+				run.Play("wait 10", "call HomeSceneController.OnBtnPlayClickNoPacks", "wait 10",
+					"call MapSceneController.OnPlayButton " + Data.Id("puzzle/en/1/0/1") + " 0 1", "wait 12",
+					"call GooglerOfferController.OnWatchClick", "wait 5");
+
+				Assert.Equal(105, player.Coins);
+			}
+		}
+
+		[Fact]
+		public void RewardsScheduledWhenTheirClaimFailedAreClaimedOnTheWayBackFromTheBackground()
+		{
+			using (var run = new GameRun())
+			{
+				// What the no-internet alert's "later" does after a puzzle's video, and after a double daily reward.
+				PlayerState player = run.Player(run.Play(Consent));
+				run.Play("wait 10", "call AdService.ScheduleClaimAdReward PUZZLE_FINISH 7", "call AdService.ScheduleClaimAdReward DDR 0",
+					"pause", "resume", "wait 5");
+
+				Assert.Equal(132, player.Coins);
 			}
 		}
 	}

@@ -40,7 +40,6 @@ namespace Game.Tests
 				}
 				commands.AddRange(new[] { "wait 10", "call ModalPuzzleCompleteController.OnContinueClick", "wait 10", "screen" });
 				string output = run.Play(commands.ToArray());
-				System.IO.File.WriteAllText("/tmp/h8-solve.txt", output);
 
 				Assert.Equal(new[] { 0 }, run.Player(output).Packs[Pack(1)].Fases);
 				// Back on the pack's grid, the first puzzle's cell has its tick.
@@ -61,7 +60,6 @@ namespace Game.Tests
 					"call ModalSubscriptionController.OnClickClose", "wait 2", FirstPack[3], FirstPack[4],
 					"call PuzzlePackSceneController.OnClickPuzzleButton " + locked + " 1 True", "wait 2",
 					"call ModalSubscriptionController.OnClickWeekly", "wait 5", "screen");
-				System.IO.File.WriteAllText("/tmp/h8-locked.txt", output);
 
 				string[] screens = output.Split("GameManager [GameManager").Skip(1).ToArray();
 				// The second pack shows its lock; clicked, it opens the offer instead of the pack.

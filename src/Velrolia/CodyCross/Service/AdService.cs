@@ -9,7 +9,6 @@ using Velrolia.CodyCross.Model;
 using Velrolia.CodyCross.Domain;
 using Velrolia.CodyCross.DataMapper;
 using Velrolia.CodyCross.DataMapper.Repository;
-using Velrolia.CodyCross.Util.Extensions;
 using Velrolia.CodyCross.Util.Ad;
 using GoogleMobileAds.Api;
 using Velrolia.CodyCross.Service.Model;

@@ -2,7 +2,6 @@ using System.Collections;
 using UnityEngine;
 using UnityEngine.UI;
 using Velrolia.CodyCross.Service;
-using Velrolia.CodyCross.Util.Localizable;
 
 namespace Velrolia.CodyCross.Controller.Map
 {

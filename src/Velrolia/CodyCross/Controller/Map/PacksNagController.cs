@@ -7,7 +7,6 @@ using Velrolia.CodyCross.Controller.Sound;
 using Velrolia.CodyCross.Controller.PuzzlePack;
 using Velrolia.CodyCross.Service;
 using Velrolia.CodyCross.Util.Coroutine;
-using Velrolia.CodyCross.Util.Localizable;
 using LiteDB;
 using Stores.Purchasing.Interop.iOS;
 using UnityEngine;

@@ -1,7 +1,6 @@
 using DG.Tweening;
 using Velrolia.CodyCross.Service;
 using Velrolia.CodyCross.Util.Device;
-using Velrolia.CodyCross.Util.Localizable;
 using JetBrains.Annotations;
 using System;
 using UnityEngine;

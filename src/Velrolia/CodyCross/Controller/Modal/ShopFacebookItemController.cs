@@ -1,6 +1,5 @@
 using DG.Tweening;
 using Velrolia.CodyCross.Util.Device;
-using Velrolia.CodyCross.Util.Localizable;
 using UnityEngine;
 using UnityEngine.UI;
 

@@ -2,7 +2,6 @@ using DG.Tweening;
 using Velrolia.CodyCross.Controller.Puzzle;
 using Velrolia.CodyCross.Domain;
 using Velrolia.CodyCross.Util.Animation;
-using Velrolia.CodyCross.Util.Coroutine;
 using Velrolia.CodyCross.Util.Device;
 using UnityEngine;
 using UnityEngine.EventSystems;

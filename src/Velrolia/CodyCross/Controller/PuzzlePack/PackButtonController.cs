@@ -5,7 +5,6 @@ using Velrolia.CodyCross.Util.Localizable;
 using Velrolia.CodyCross.Util.UI.Image;
 using Velrolia.CodyCross.Service;
 using Velrolia.CodyCross.Domain;
-using Velrolia.CodyCross.Extensions;
 using Velrolia.CodyCross.Util.Device;
 using Velrolia.CodyCross.Controller.PuzzlePack;
 using Device = Velrolia.CodyCross.Util.Device.Device;
