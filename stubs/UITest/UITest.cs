@@ -41,21 +41,8 @@ public class UITest : MonoBehaviour
     protected Coroutine Press(GameObject o) => StartCoroutine(PressObject(o));
     IEnumerator PressObject(GameObject o)
     {
-        var data = new PointerEventData(EventSystem.current) { pointerPress = o };
-        Handle<IPointerDownHandler>(o, h => h.OnPointerDown(data));
-        Handle<IPointerUpHandler>(o, h => h.OnPointerUp(data));
-        Handle<IPointerClickHandler>(o, h => h.OnPointerClick(data));
+        Engine.Tap(o);
         yield return null;
-    }
-    static void Handle<T>(GameObject o, Action<T> call)
-    {
-        for (Transform t = o.transform; t != null; t = t.parent)
-        {
-            var handlers = t.GetComponents<T>().Where(h => !(h is Behaviour b) || b.isActiveAndEnabled).ToList();
-            if (handlers.Count == 0) continue;
-            handlers.ForEach(call);
-            return;
-        }
     }
 
     protected Coroutine LoadScene(string name) => StartCoroutine(LoadSceneRoutine(name));

@@ -201,7 +201,12 @@ namespace UnityEngine
             GameObject go = hash > 0 && int.TryParse(objectName.Substring(hash + 1), out int n)
                 ? AllLiveObjects().Where(g => g.activeInHierarchy && g.name == objectName.Substring(0, hash)).ElementAtOrDefault(n - 1)
                 : GameObject.Find(objectName);
-            if (go == null) return false;
+            return go != null && Tap(go);
+        }
+
+        // Clicks that object as Tap(name) does.
+        public static bool Tap(GameObject go)
+        {
             var data = new PointerEventData(EventSystem.current) { pointerPress = go };
             bool handled = false;
             handled |= Dispatch<IPointerDownHandler>(go, h => h.OnPointerDown(data));
