@@ -198,6 +198,8 @@ namespace Play
 		{
 			Add("AlertModalTemplate", Controller(typeof(AlertModalTemplateTestController))
 				.Child("SceneCanvas/ModalInvitePuzzlePacks", typeof(ModalDifficulty), typeof(CanvasGroup))
+				.Child("SceneCanvas/ModalNewPacks", typeof(ModalNewPacks), typeof(CanvasGroup))
+				.Set("ModalNewPacks.ModalNewPacksPackPrefab", "@Prefabs/Map/ModalNewPacksPack")
 				.Child("!SceneCanvas/ModalPuzzleFeedback", typeof(ModalPuzzleFeedbackController))
 				.Child("SceneCanvas/ModalPuzzleFeedback/SendButtonImg", typeof(Image), typeof(Button))
 				.Child("SceneCanvas/ModalPuzzleFeedback/SendText", typeof(Text), typeof(Outline))

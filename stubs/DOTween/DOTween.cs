@@ -188,7 +188,7 @@ namespace DG.Tweening
             {
                 if (!t.killed && t.parent == null && t.playing)
                 {
-                    try { t.Tick(dt); } catch (Exception e) { Debug.LogException(e); }
+                    try { t.Tick(dt); } catch (Exception e) { Debug.LogException(e); t.killed = true; }   // killed, as DOTween kills a tween whose target is gone
                 }
             }
             tweens.RemoveAll(t => t.killed || t.parent != null);

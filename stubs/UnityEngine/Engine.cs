@@ -74,7 +74,7 @@ namespace UnityEngine
                 if (pendingScene != null) SceneManagement.SceneManager.Build(pendingScene);
                 for (int n = posted.Count; n > 0 && posted.TryDequeue(out var a); n--) Guard(a);
                 Coroutine.RunPhase(false, true);   // finished Resources loads are taken in early in the frame, as Unity's EarlyUpdate does
-                foreach (var b in live.ToList()) if (b.enabledState && !b.started && !b.destroyed) { b.started = true; Send(b, "Start"); }
+                foreach (var b in live.ToList()) if (b.enabledState && !b.started && !b.destroyed && !Dying(b)) { b.started = true; Send(b, "Start"); }
                 Coroutine.RunPhase(false);
                 Each("Update");
                 Guard(() => OnFrame?.Invoke(dt));
@@ -85,6 +85,14 @@ namespace UnityEngine
                 foreach (var d in destroys.ToList()) if (d.due <= Time.time) { destroys.Remove(d); DestroyNow(d.obj); }
             }
             finally { inFrame = false; backThisFrame = false; guiThisFrame.Clear(); }
+        }
+
+        // A behaviour destroyed before its first Start never starts (the destroy lands at the frame's end).
+        static bool Dying(Behaviour b)
+        {
+            var due = destroys.Where(d => d.due <= Time.time).Select(d => d.obj).ToList();
+            for (Transform t = b.transform; t != null; t = t.parent) if (due.Contains(t.gameObject)) return true;
+            return due.Contains(b);
         }
 
         static void Each(string message)

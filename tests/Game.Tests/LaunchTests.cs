@@ -57,6 +57,7 @@ namespace Game.Tests
 				string output = run.Play("wait 5", "screen", "call AlertModalController.OnBtn1Click", "wait 5");
 
 				Assert.Matches(new Regex(@"No Internet \(9002n\)"), output);
+				Assert.Contains("(error:\u00A09002n)\"", output);   // the alert's body keeps the text with the code
 				Assert.Equal(2, Regex.Matches(output, @"\[ALERTMODAL\] Build No Internet \(9002n\) content modal").Count);
 			}
 		}
