@@ -73,8 +73,9 @@ namespace Play
 				case "pause": Engine.Pause(true); break;
 				case "resume": Engine.Pause(false); break;
 				case "screen": Console.Write(Engine.Describe()); return true;
-				// uitest Class: runs that UITest class's tests through UITestRunner, one "[UITest] ... PASSED|FAILED" line each.
-				case "uitest": if (FindType(rest) is Type test) UITestRunner.Run(test); else Console.WriteLine("[host] no such type: " + rest); break;
+				// uitest Class [Test]: runs that UITest class's tests (or the one named) through UITestRunner, one
+				// "[UITest] ... PASSED|FAILED" line each.
+				case "uitest": if (FindType(words.ElementAtOrDefault(1) ?? "") is Type test) UITestRunner.Run(test, words.ElementAtOrDefault(2)); else Console.WriteLine("[host] no such type: " + rest); break;
 				case "quit": return false;
 				default: Console.WriteLine("[host] unknown command: " + words[0]); return true;
 			}

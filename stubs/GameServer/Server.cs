@@ -1,8 +1,9 @@
 // Stand-in for the game's server: plain HTTP on 127.0.0.1. Every POST <base><path> (form-urlencoded)
 // answers the envelope {"Ok","Status","Message","Records"} that the game's Model/Response reads, with
 // records shaped as its Domain constructors read them. GET serves the internet check (generate_204),
-// placeholder images (img/...) and the worlds' asset bundles (bundles/<name>[@1x].cody, a zip of
-// data/bundles/<name>/). In-process: StandInServer.Start()/Stop(); command line: GameServer <port>.
+// placeholder images (img/...) and the worlds' asset bundles (bundles/mundo<n>[@1x].cody, a zip of
+// data/bundles/mundo1/ with its files named for world n). In-process: StandInServer.Start()/Stop();
+// command line: GameServer <port>.
 using System;
 using System.Collections.Generic;
 using System.IO;
@@ -120,18 +121,24 @@ namespace GameServer
 			if (ctx.Request.HttpMethod != "POST")
 			{
 				string bundle = key.StartsWith("bundles/") ? key.Substring(8).Replace(".cody", "").Replace("@1x", "") : "";
-				string dir = Path.Combine(Data.Dir, "bundles", bundle);
 				if (key == "generate_204") res.StatusCode = 204;
 				else if (key.StartsWith("img/"))
 				{
 					res.ContentType = "image/png";
 					body = File.ReadAllBytes(Path.Combine(Data.Dir, "placeholder.png"));
 				}
-				else if (bundle != "" && bundle.All(char.IsLetterOrDigit) && Directory.Exists(dir))
+				else if (bundle.StartsWith("mundo") && int.TryParse(bundle.Substring(5), out int n) && n >= 1 && n <= Data.Mundos.Values.Max(w => w.Count))
 				{
+					// Each world's bundle is world 1's blank one, its files named for world n.
 					res.ContentType = "application/octet-stream";
 					var zip = new MemoryStream();
-					ZipFile.CreateFromDirectory(dir, zip);
+					using (var archive = new ZipArchive(zip, ZipArchiveMode.Create, true))
+						foreach (string file in Directory.GetFiles(Path.Combine(Data.Dir, "bundles", "mundo1")))
+						{
+							using var entry = archive.CreateEntry(Path.GetFileName(file).Replace("1.", n + ".")).Open();
+							byte[] bytes = File.ReadAllBytes(file);
+							entry.Write(file.EndsWith(".json") ? Encoding.UTF8.GetBytes(Encoding.UTF8.GetString(bytes).Replace("1.png", n + ".png")) : bytes);
+						}
 					body = zip.ToArray();
 				}
 				else res.StatusCode = 404;

@@ -88,8 +88,8 @@ public sealed class UITestResult
 
 public static class UITestRunner
 {
-    // Call from outside the frame loop: it runs frames itself, each test for at most maxSeconds of virtual time.
-    public static List<UITestResult> Run(Type testClass, float maxSeconds = 300f)
+    // Call from outside the frame loop: it runs frames itself, each test (or the one named) for at most maxSeconds of virtual time.
+    public static List<UITestResult> Run(Type testClass, string only = null, float maxSeconds = 300f)
     {
         var go = new GameObject(testClass.Name);
         Object.DontDestroyOnLoad(go);
@@ -99,7 +99,7 @@ public static class UITestRunner
         MethodInfo[] setUps = Marked("UISetUpAttribute"), tearDowns = Marked("UITearDownAttribute");
         var results = new List<UITestResult>();
         if (Marked("UITestAttribute").Length == 0) Debug.Log("[UITest] " + testClass.Name + ": no [UITest] methods");
-        foreach (MethodInfo method in Marked("UITestAttribute"))
+        foreach (MethodInfo method in Marked("UITestAttribute").Where(m => only == null || m.Name == only))
         {
             bool done = false;
             test.failure = null;

@@ -68,7 +68,7 @@ namespace UnityEngine.EventSystems
         public List<Entry> triggers { get; set; } = new List<Entry>();
         void Execute(EventTriggerType id, BaseEventData data)
         {
-            foreach (Entry e in triggers.ToList()) if (e.eventID == id) e.callback?.Invoke(data);
+            Builder.From(this, () => { foreach (Entry e in triggers.ToList()) if (e.eventID == id) e.callback?.Invoke(data); });
         }
         public virtual void OnPointerDown(PointerEventData eventData) => Execute(EventTriggerType.PointerDown, eventData);
         public virtual void OnPointerUp(PointerEventData eventData) => Execute(EventTriggerType.PointerUp, eventData);

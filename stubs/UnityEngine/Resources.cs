@@ -16,8 +16,9 @@
 //                                                            "@Prefabs/Other" for another prefab, "#Tag" (scene table
 //                                                            only) for the scene's root of that tag, or plain values
 //                                                            (strings, numbers, enum names; no commas).
-//   Btn/UnityEngine.UI.Button.onClick = Some.Type.Method    persistent listeners: a call of that method on the scene's
-//   Btn/UnityEngine.EventSystems.EventTrigger.triggers = PointerClick:Some.Type.Method     first active Some.Type
+//   Btn/UnityEngine.UI.Button.onClick = Some.Type.Method    persistent listeners: a call of that method on the Some.Type
+//   Btn/UnityEngine.EventSystems.EventTrigger.triggers = PointerClick:Some.Type.Method     of the button or a parent
+//                                                            (else the scene's first active one)
 // The root object is named after the file. Null serialized fields that nothing binds get placeholders (see Build.cs).
 // Non-prefab assets (Sprite, AudioClip, Texture2D, ...) load as blank objects named after the path's last part.
 using System;

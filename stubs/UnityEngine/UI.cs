@@ -58,7 +58,7 @@ namespace UnityEngine.UI
     {
         [Serializable] public class ButtonClickedEvent : UnityEvent { }
         public ButtonClickedEvent onClick { get; set; } = new ButtonClickedEvent();
-        void Press() { if (IsActive() && interactable) onClick.Invoke(); }
+        void Press() { if (IsActive() && interactable) Builder.From(this, onClick.Invoke); }
         public virtual void OnPointerClick(PointerEventData eventData) => Press();
         public virtual void OnSubmit(BaseEventData eventData) => Press();
     }

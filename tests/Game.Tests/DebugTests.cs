@@ -23,7 +23,7 @@ namespace Game.Tests
 		}
 
 		[Fact]
-		public void MapTestsRunThroughTheRunnerFromTheMapAndOpenTheAchievements()
+		public void MapTestsRunThroughTheRunnerFromTheMapOpenTheAchievementsAndReachTheLastWorld()
 		{
 			using (var run = new GameRun())
 			{
@@ -33,6 +33,11 @@ namespace Game.Tests
 				Assert.Equal(3, Regex.Matches(output, @"\[UITest\] MapTests\.\w+ (PASSED|FAILED)").Count);
 				Assert.Contains("[UITest] MapTests.VeModalFacebookLogin PASSED", output);
 				Assert.Contains("[UITest] MapTests.AbreAchievementMenuSuperiorMapa PASSED", output);
+
+				// Its tear-down destroys the GameManager, so the walk through every world runs on its own.
+				output = run.Play("wait 10", "call HomeSceneController.GoToMapScene", "wait 10", "uitest MapTests PassaPorTodosOsMapas", "screen");
+				Assert.Contains("[UITest] MapTests.PassaPorTodosOsMapas PASSED", output);
+				Assert.Contains("titleText \"" + GameServer.Data.Mundos["en"][27]["Nome"] + "\"", output);
 			}
 		}
 	}

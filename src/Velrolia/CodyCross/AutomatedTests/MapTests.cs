@@ -9,12 +9,11 @@ using UnityEngine.EventSystems;
 namespace Velrolia.CodyCross.AutomatedTests
 {
     /// <summary>
-    /// Map tests; the tc field is never assigned in this class, so PassaPorTodosOsMapas needs it
-    /// set before running.
+    /// Map tests.
     /// </summary>
     class MapTests : UITest
     {
-        private TestCommons tc;
+        private TestCommons tc = TestCommons.GetInstance;
 
         public MapTests() { }
 
