@@ -65,7 +65,7 @@ namespace Game.Tests
 					"call FacebookInviteTabController.OnCollectClick", "wait 3", "back", "wait 3",
 					"call FacebookInviteTabController.OnCollectClick", "wait 3");
 
-				Assert.Contains("InviteRewardText \"[bottom_menu_invite_friends_notification_2]\"", output);
+				Assert.Contains("InviteRewardText \"2 friends accepted your invite!\"", output);
 				Assert.Contains("[Firebase] modal_collect_invite_accepted_appeared", output);
 				Assert.Equal(140, player.Coins);
 				Assert.Equal(0, player.InvitesAccepted);
