@@ -110,7 +110,7 @@ public class ParticleCreator : MonoBehaviour
                     // With the pivot and anchors at zero, position places the image's bottom-left
                     // corner in screen pixels.
                     panel.GetComponent<RectTransform>().pivot = Vector2.zero;
-                    panel.GetComponent<RectTransform>().anchorMax = panel.GetComponent<RectTransform>().anchorMax = Vector2.zero;
+                    panel.GetComponent<RectTransform>().anchorMin = panel.GetComponent<RectTransform>().anchorMax = Vector2.zero;
                     panel.GetComponent<RectTransform>().position = new Vector2(i * stepW, j * stepH);
                     panel.GetComponent<RectTransform>().sizeDelta = new Vector2(width, height);
                     panel.GetComponent<RectTransform>().SetParent(canvasHolder);
