@@ -28,9 +28,11 @@ public class RewardReceive : MonoBehaviour
 
     private IEnumerator AnimateCoroutine(Action callback = null)
     {
-        // Reads the length of the state playing now; the triggered state may not be entered until
-        // the next frame, so the wait uses the earlier state's length.
-        yield return new WaitForSeconds(Animator.GetCurrentAnimatorStateInfo(0).length);
+        // The triggered state may not be entered until the next frame, so wait a frame and read
+        // the length of the state being entered.
+        yield return null;
+        AnimatorStateInfo state = Animator.IsInTransition(0) ? Animator.GetNextAnimatorStateInfo(0) : Animator.GetCurrentAnimatorStateInfo(0);
+        yield return new WaitForSeconds(state.length);
         if(callback != null) callback();
     }
 }

@@ -127,6 +127,9 @@ namespace UnityEngine
         public void SetTrigger(string name) => Enter(name);
         public void Play(string stateName) => Enter(stateName);
         public AnimatorStateInfo GetCurrentAnimatorStateInfo(int layerIndex) => new AnimatorStateInfo { length = StateLength };
+        // States are entered at once, with no transition between them.
+        public bool IsInTransition(int layerIndex) => false;
+        public AnimatorStateInfo GetNextAnimatorStateInfo(int layerIndex) => default;
 
         void Enter(string name)
         {
