@@ -39,6 +39,7 @@ namespace UnityEngine
         }
         public static string unityVersion => "2018.4.0f1";
         public static RuntimePlatform platform => RuntimePlatform.Android;
+        public static bool isMobilePlatform => true;
         public static int targetFrameRate { get; set; } = -1;
         public static NetworkReachability internetReachability => NetworkReachability.ReachableViaLocalAreaNetwork;
         public static SystemLanguage systemLanguage =>

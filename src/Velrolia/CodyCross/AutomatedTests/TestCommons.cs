@@ -64,13 +64,14 @@ namespace Velrolia.CodyCross.AutomatedTests
 			if (!Directory.Exists(path + "Screenshots/" + nomeScreenshot))
 				Directory.CreateDirectory(path + "Screenshots/" + nomeScreenshot);
 
-			// Folders are created under persistentDataPath, but the capture path is relative, so
-			// both must resolve to the same folder on the platform.
+			// Folders are created under persistentDataPath; mobile resolves the relative capture path
+			// there, other platforms get it prefixed with persistentDataPath.
 			path = "Screenshots/" + nomeScreenshot + "/" + abreviacao + numeroScreenshot + ".png";
+			string capturePath = Application.isMobilePlatform ? path : Application.persistentDataPath + "/" + path;
             numeroScreenshot++;
             // CaptureScreenshot writes at the end of the frame, so the file may not exist yet when
             // this returns.
-            ScreenCapture.CaptureScreenshot(path);
+            ScreenCapture.CaptureScreenshot(capturePath);
             Debug.Log("[SCREENSHOT] " + path);
 
             yield return new WaitForFixedUpdate();
