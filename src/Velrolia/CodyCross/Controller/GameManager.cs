@@ -204,6 +204,7 @@ namespace Velrolia.CodyCross.Controller {
 					AnalyticsService.CrashlyticsLog (" - Scene", data);
 				}
 				AnalyticsService.CrashlyticsCrash ("ExitScene failed", "Trying to exit from Scene not on SceneStack", string.Empty);
+				SceneLoading = false;
 				return;
 			}
 
