@@ -454,8 +454,7 @@ namespace Velrolia.CodyCross.Controller.JogadaGuiada
             Destroy(Animator);
 
             CompleteTourContainer.SetActive(false);
-            // OnCompleteJogadaGuiadaClick also calls this handler after FinishCompleteTour, so a
-            // click notifies the handler twice.
+            // The handler is notified once, after the tour is closed.
             JogadaGuiadaEventsHandler.OnCompleteTourFinish();
         }
 
@@ -515,7 +514,6 @@ namespace Velrolia.CodyCross.Controller.JogadaGuiada
         {
             SoundManager.Instance.PlayClickSound();
             FinishCompleteTour();
-            JogadaGuiadaEventsHandler.OnCompleteTourFinish();
         }
 
         public void OnPowerupPointerDown()
