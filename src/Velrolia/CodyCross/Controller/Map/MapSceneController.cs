@@ -1037,6 +1037,7 @@ namespace Velrolia.CodyCross.Controller.Map
                     continue;
                 }
                 p = PuzzleService.GetPuzzle(fases[i].Puzzle);
+                if (p == null) continue;
                 percentScore += p.Progress;
             }
 
