@@ -180,6 +180,7 @@ namespace Velrolia.CodyCross.Controller.MenuBottom
             
             Hide();
             
+            CurrentTab = 0;
             SetupTabs();
         }
         
