@@ -14,6 +14,7 @@ namespace DG.Tweening
         public static T OnComplete<T>(this T t, TweenCallback action) where T : Tween { t.onComplete = action; return t; }
         public static T SetLoops<T>(this T t, int loops) where T : Tween => t.SetLoops(loops, LoopType.Restart);
         public static T SetLoops<T>(this T t, int loops, LoopType loopType) where T : Tween { t.loops = loops == 0 ? 1 : loops; t.loopType = loopType; return t; }
+        public static T SetTarget<T>(this T t, object target) where T : Tween { t.target = target as UnityEngine.Object; t.hasTarget = t.target is object; return t; }
         public static T SetAutoKill<T>(this T t, bool autoKillOnCompletion) where T : Tween { t.autoKill = autoKillOnCompletion; return t; }
         public static T SetRelative<T>(this T t) where T : Tween { if (t is Tweener tw) tw.relative = true; return t; }
         // As DOTween does, the target jumps to the given value at once and tweens back to where it was.

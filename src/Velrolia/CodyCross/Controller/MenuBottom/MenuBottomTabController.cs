@@ -35,6 +35,7 @@ namespace Velrolia.CodyCross.Controller.MenuBottom
                     sequence.Insert(3.7f, icon.transform.DOScale(1.3f,  0.8f).SetEase(Ease.OutElastic));
                     sequence.Insert(4.5f, icon.transform.DOScale(1f,    0.5f).SetEase(Ease.InOutCubic));
                     sequence.SetLoops(-1);
+                    sequence.SetTarget(icon.transform);
                     sequence.Play();
                 }
             }
