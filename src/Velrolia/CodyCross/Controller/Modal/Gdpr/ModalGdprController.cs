@@ -108,11 +108,10 @@ namespace Velrolia.CodyCross.Controller.Modal.Gdpr
         private void OnWebViewFinishLoad(WebView wv)
         {
             // DidFinishLoadEvent is static and fires for any web view. The handler therefore
-            // unsubscribes on its first call and checks that the sender is the consent view.
-            WebView.DidFinishLoadEvent -= OnWebViewFinishLoad;
-            
+            // checks that the sender is the consent view and unsubscribes only then.
             if (wv.Equals(ConsentWebView))
             {
+                WebView.DidFinishLoadEvent -= OnWebViewFinishLoad;
                 ConsentWebviewFinishedLoading = true;
                 this.EnableButtons();
             }
@@ -266,6 +265,7 @@ namespace Velrolia.CodyCross.Controller.Modal.Gdpr
                 AnalyticsService.ModalGdprAccepted(this.NewUser);
             }
             
+            this.DisableButtons();
             this.Hide();
         }
 
