@@ -79,6 +79,19 @@ namespace Game.Tests
 		}
 
 		[Fact]
+		public void BackAfterTheOptionsCardIsClosedLeavesThePuzzle()
+		{
+			using (var run = new GameRun())
+			{
+				List<string> commands = GuidedPlay(FirstPuzzle().answers);
+				commands.AddRange(new[] { "call PuzzleSceneController.OnSettingsClick", "wait 1", "call OptionsMenuController.OnClickClose", "wait 1", "back", "wait 5" });
+				string output = run.Play(commands.ToArray());
+
+				Assert.Contains("[SCENE] Start Scene Exit: PuzzleScene", output);
+			}
+		}
+
+		[Fact]
 		public void WrongAnswerIsShownWrongThenErased()
 		{
 			using (var run = new GameRun())

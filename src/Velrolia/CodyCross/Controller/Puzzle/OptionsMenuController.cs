@@ -91,7 +91,7 @@ namespace Velrolia.CodyCross.Controller.Puzzle {
 
         public void OnClickClose() {
             SoundManager.Instance.PlayClickSound();
-            this.gameObject.SetActive(false);
+            Hide();
         }
 
         public void OnClickSettings() {
