@@ -11,6 +11,7 @@ namespace Velrolia.CodyCross.Controller {
 
 		private static Thread MainThread { get; set; }
 		private static List<ThreadAction> Tasks { get; set; }
+		private static readonly object TasksLock = new object ();
 
 
 		/// <summary>
@@ -21,7 +22,9 @@ namespace Velrolia.CodyCross.Controller {
 				AnalyticsService.CrashlyticsLog ("[ThreadManager] Running task '" + id + "' immediately on main thread.");
 				action ();
 			} else {
-				Tasks.Add (new ThreadAction (action, id));
+				lock (TasksLock) {
+					Tasks.Add (new ThreadAction (action, id));
+				}
 			}
 		}
 
@@ -29,7 +32,9 @@ namespace Velrolia.CodyCross.Controller {
 		/// Always queued, even from the main thread, so the action runs on a later Update.
 		/// </summary>
 		public static void ScheduleTask(string id, Action action) {
-			Tasks.Add (new ThreadAction (action, id));
+			lock (TasksLock) {
+				Tasks.Add (new ThreadAction (action, id));
+			}
 		}
 
 		// Run from Main Thread Only
@@ -38,11 +43,17 @@ namespace Velrolia.CodyCross.Controller {
 				return;
 			}
 			// Actions run first in, first out. Tasks added during the loop run in the same pass.
-			while (Tasks.Count > 0) {
-				ThreadAction action = Tasks [0];
+			while (true) {
+				ThreadAction action;
+				lock (TasksLock) {
+					if (Tasks.Count == 0) {
+						break;
+					}
+					action = Tasks [0];
+					// Removed before running, so a throwing action is not repeated on the next frame.
+					Tasks.RemoveAt (0);
+				}
 				AnalyticsService.CrashlyticsLog ("[ThreadManager] Running task '" + action.Id + "' on main thread.");
-				// Removed before running, so a throwing action is not repeated on the next frame.
-				Tasks.RemoveAt (0);
 				action.Action ();
 			}
 		}
