@@ -46,9 +46,9 @@ namespace Velrolia.CodyCross.DataMapper.Repository
             BsonExpression query = Query.And(claimable, notSocial);
 
             int allWorldsLength = Collection.Count(Query.StartsWith("Identificador", "achievement.world."));
-            // Becomes negative when fewer world achievements are stored than worlds exist, which
-            // raises the result.
-            int wrongWorldsCount = allWorldsLength - worldAmountForCurrentLanguage;
+            // Stays at zero when fewer world achievements are stored than worlds exist, so the
+            // result is never raised.
+            int wrongWorldsCount = Math.Max(0, allWorldsLength - worldAmountForCurrentLanguage);
 
             return Collection.Count(query) - wrongWorldsCount;
         }
