@@ -61,12 +61,12 @@ namespace Velrolia.CodyCross.Domain
 		public bool Failed { get; set; }
 
 		/// <summary>
-		/// Resets the record for a fresh download, but the version argument is not stored, so
-		/// Version keeps its old value.
+		/// Resets the record for a fresh download and stores the new version.
 		/// </summary>
 		internal void Update(string url, int version, string path, int dateCreated, int size)
 		{
 			Url = url;
+			Version = version;
 			Path = path;
 			DateCreated = dateCreated;
 			DateAccessed = dateCreated;
