@@ -252,6 +252,7 @@ namespace Velrolia.CodyCross.Service
                 else
                 {
                     AnalyticsService.CrashlyticsCustomEvent("schdl_claim_ad_rwd_fail", new Dictionary<String, Object>() { { "claim_type", claimSAR.Type.ToString() }, });
+                    ScheduleClaimAdReward(claimSAR.Type, claimSAR.NumberOfCoins);
 
                     ClaimingScheduledAdRewards = false;
                 }
