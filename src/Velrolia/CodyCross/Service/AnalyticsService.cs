@@ -556,7 +556,7 @@ namespace Velrolia.CodyCross.Service
                 string action = string.Empty;
                 WWWForm form = new WWWForm();
                 form.AddField("eventName", ev.Name);
-                form.AddField("eventParams", ev.Parameters);
+                form.AddField("eventParams", eventParams);
 
                 // Anonymous events carry no token. Identified events need the current player's
                 // token and are dropped quietly when there is no player, after the other
