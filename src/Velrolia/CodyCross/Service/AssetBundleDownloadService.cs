@@ -74,12 +74,14 @@ namespace Velrolia.CodyCross.Service {
 							if(error != null) {
 								//Ops. Something went wrong... We need to purge this bad boy.
 								PurgeAssetBundleByPath(assetBundlePath);
+							} else {
+								diskCacheItem.Bundle = assetBundle;
+								loadedABsByPath[assetBundlePath] = diskCacheItem;
 							}
 							TouchCacheItem(diskCacheItem);
 							//Callback with the asset bundle.
 							if(callback != null) {
-								// The bundle is set only when a callback is given, so with no
-								// callback the loaded bundle is not kept.
+								// The bundle is set on the cache item before the callback.
 								diskCacheItem.Bundle = assetBundle;
 								callback(diskCacheItem, error);
 							}
@@ -232,13 +234,13 @@ namespace Velrolia.CodyCross.Service {
 					//We can't return the AssetBundle of the same file :( It raise an error.
 					//So the solution is to check if the key is already in memory
 					//In that case, we can instead return that bundle :) 
-					if(loadedABsByPath.ContainsKey(path)) {
-						cache = loadedABsByPath[path];
+					if(loadedABsByPath.ContainsKey(CACHE_LOCATION + path)) {
+						cache = loadedABsByPath[CACHE_LOCATION + path];
 					} else {
 						//If the key is not loaded. We will load it and then register it into the loaded List.
 						AssetBundle assetBundle = AssetBundle.LoadFromMemory(data);
 						cache.Bundle = assetBundle;
-						loadedABsByPath.Add(path, cache);
+						loadedABsByPath.Add(CACHE_LOCATION + path, cache);
 					}
 					callback(cache, null);	
 				}	
@@ -305,13 +307,13 @@ namespace Velrolia.CodyCross.Service {
 						//We can't return the AssetBundle of the same file :( It raise an error.
 						//So the solution is to check if the key is already in memory
 						//In that case, we can instead return that bundle :) 
-						if(loadedABsByPath.ContainsKey(path)) {
-							cache = loadedABsByPath[path];
+						if(loadedABsByPath.ContainsKey(CACHE_LOCATION + path)) {
+							cache = loadedABsByPath[CACHE_LOCATION + path];
 						} else {
 							//If the key is not loaded. We will load it and then register it into the loaded List.
 							AssetBundle assetBundle = AssetBundle.LoadFromMemory(data);
 							cache.Bundle = assetBundle;
-							loadedABsByPath.Add(path, cache);
+							loadedABsByPath.Add(CACHE_LOCATION + path, cache);
 						}
 						callback(cache, null);	
 					}	
