@@ -358,7 +358,7 @@ namespace Velrolia.CodyCross.Service
 
         /// <summary>
         /// Reuses an existing record so counts gathered during play are kept; the puzzle details
-        /// passed in are stored only when no record exists yet.
+        /// passed in are always stored.
         /// </summary>
         public static void TrackPuzzleFinished(Guid puzzleId, bool packPuzzle, int puzzleNumber, int playerCoins)
         {
@@ -374,8 +374,14 @@ namespace Velrolia.CodyCross.Service
                 if (dnaInfo == null)
                 {
                     dnaInfo = new DnaInfo(puzzleId, packPuzzle, puzzleNumber, playerCoins);
-                    session.Save(dnaInfo);
                 }
+                else
+                {
+                    dnaInfo.PackPuzzle = packPuzzle;
+                    dnaInfo.NumeroPuzzle = puzzleNumber;
+                    dnaInfo.SaldoDeTokens = playerCoins;
+                }
+                session.Save(dnaInfo);
             }
             TrackDna(dnaInfo);
         }
