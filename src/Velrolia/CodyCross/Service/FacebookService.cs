@@ -134,7 +134,7 @@ namespace Velrolia.CodyCross.Service {
                             AnalyticsService.CrashlyticsLog("[FACEBOOK] Login Fail. Error: " + errorMessage);
                             if (onLogin != null)
                             {
-                                onLogin(success, errorMessage);
+                                onLogin(false, errorMessage);
                             }
 
                             // Only Graph API failures are treated as connectivity problems;
