@@ -189,7 +189,7 @@ namespace Velrolia.CodyCross.Service
         }
 
         /// <summary>
-        /// Runs every queued callback once and then removes the key, so a later LoadImage for the
+        /// Removes the key and then runs every queued callback once, so a later LoadImage for the
         /// same key starts a new download.
         /// </summary>
         static void CallRememberedCallbacksForKey(string key, Sprite sprite = null, string error = null)
@@ -198,11 +198,12 @@ namespace Velrolia.CodyCross.Service
             {
                 if (currentRequests.ContainsKey(key))
                 {
-                    foreach (Action<Sprite, string> action in currentRequests[key])
+                    var actions = new List<Action<Sprite, string>>(currentRequests[key]);
+                    ForgetCallbacksForKey(key);
+                    foreach (Action<Sprite, string> action in actions)
                     {
                         action(sprite, error);
                     }
-                    ForgetCallbacksForKey(key);
                 }
             }
         }
