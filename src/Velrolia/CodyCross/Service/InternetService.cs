@@ -117,6 +117,7 @@ namespace Velrolia.CodyCross.Service
                 }
                 else
                 {
+                    State = InternetState.OK;
                     if (callback != null)
                         callback(true);
                 }
