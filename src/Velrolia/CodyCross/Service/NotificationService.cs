@@ -219,7 +219,7 @@ namespace Velrolia.CodyCross.Service
 		
 		public static void Register()
 		{
-			NPBinding.NotificationService.RegisterNotificationTypes(NotificationType.None);
+			NPBinding.NotificationService.RegisterNotificationTypes(NotificationType.Alert | NotificationType.Badge | NotificationType.Sound);
 		}
 	}
 }
