@@ -358,7 +358,7 @@ namespace Velrolia.CodyCross.Util.Ad
             ThreadManager.RunOnMainThread("RewardedWrapper.OnAdClosed", () =>
             {
                 AnalyticsService.CrashlyticsLog("[Rewarded_Wrapper] onAdClosed received from: " + rewarded.AdUnit);
-                AnalyticsService.RwdClosed(CurrentRewarded.AdUnit.Tier, CurrentRewarded.AdUnit.Impression, CurrentRewarded.AdUnit.Server, CurrentRewarded.AdUnit.Value, CurrentRewarded.AdUnit.MediationAdapterClassName);
+                AnalyticsService.RwdClosed(rewarded.AdUnit.Tier, rewarded.AdUnit.Impression, rewarded.AdUnit.Server, rewarded.AdUnit.Value, rewarded.AdUnit.MediationAdapterClassName);
 
                 if (Listener != null)
                 {
@@ -374,7 +374,7 @@ namespace Velrolia.CodyCross.Util.Ad
             ThreadManager.RunOnMainThread("RewardedWrapper.OnAdLeftApplication", () =>
             {
                 AnalyticsService.CrashlyticsLog("[Rewarded_Wrapper] onAdLeftApplication received from: " + rewarded.AdUnit);
-                AnalyticsService.RwdClicked(CurrentRewarded.AdUnit.Tier, CurrentRewarded.AdUnit.Impression, CurrentRewarded.AdUnit.Server, CurrentRewarded.AdUnit.Value, CurrentRewarded.AdUnit.MediationAdapterClassName);
+                AnalyticsService.RwdClicked(rewarded.AdUnit.Tier, rewarded.AdUnit.Impression, rewarded.AdUnit.Server, rewarded.AdUnit.Value, rewarded.AdUnit.MediationAdapterClassName);
 
                 if (Listener != null)
                 {
@@ -388,7 +388,7 @@ namespace Velrolia.CodyCross.Util.Ad
             ThreadManager.RunOnMainThread("RewardedWrapper.OnAdRewarded", () =>
             {
                 AnalyticsService.CrashlyticsLog("[Rewarded_Wrapper] OnAdRewarded received from: " + rewarded.AdUnit + ", type: " + type + ", amount: " + amount);
-                AnalyticsService.RwdRewarded(rewarded.AdUnit.Tier, rewarded.AdUnit.Impression, rewarded.AdUnit.Server, rewarded.AdUnit.Value, CurrentRewarded.AdUnit.MediationAdapterClassName);
+                AnalyticsService.RwdRewarded(rewarded.AdUnit.Tier, rewarded.AdUnit.Impression, rewarded.AdUnit.Server, rewarded.AdUnit.Value, rewarded.AdUnit.MediationAdapterClassName);
 
                 if (Listener != null)
                 {
