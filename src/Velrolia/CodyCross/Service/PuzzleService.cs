@@ -491,7 +491,7 @@ namespace Velrolia.CodyCross.Service
 								{
 									Puzzle puzzleLocal = GetPuzzle(fase.Puzzle);
 										
-									if (!puzzleLocal.EmBranco() && !puzzleLocal.IsCorrect())
+									if (puzzleLocal != null && !puzzleLocal.EmBranco() && !puzzleLocal.IsCorrect())
 									{
 										serverPuzzles.RemoveAll(p => p.Id.Equals(puzzleLocal.Id));
 									}
