@@ -270,7 +270,7 @@ public class FreeRewardController : MonoBehaviour, AdService.IAdServiceEventHand
         // AVAILABLE.
         if (!InternetService.Instance.HasInternet())
         {
-            AlertModalManager.Instance.ShowNoInternetModal(() => { }, null, 7025);
+            AlertModalManager.Instance.ShowNoInternetModal(() => { }, null, ErrorCode.FREERWD_BTNCLICK_NOINTERNET);
             return;
         }
 
@@ -325,7 +325,7 @@ public class FreeRewardController : MonoBehaviour, AdService.IAdServiceEventHand
                 }, () =>
                         {
                             ShowClaimModal();
-                        }, message, 7020);
+                        }, message, ErrorCode.CLAIM_REWARD_FREE_TOKENS);
             }
 
         }, ConfigService.GetAdConfig().FreeTokens.NrDeTokens);

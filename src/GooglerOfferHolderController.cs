@@ -118,7 +118,7 @@ public class GooglerOfferHolderController : MonoBehaviour, AdService.IAdServiceE
                 }, () =>
                 {
                     ShowClaimModal();
-                }, message, 7015);
+                }, message, ErrorCode.CLAIM_REWARD_PUZZLE_START);
             }
         }, PuzzleStart.Rwd);
     }

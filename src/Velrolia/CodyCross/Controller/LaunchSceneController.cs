@@ -99,26 +99,26 @@ namespace Velrolia.CodyCross.Controller
             // walk stops at the first failure, so moving an entry changes what it can rely on.
             launchCheckables = new List<LaunchCheckable>
             {
-                new LaunchCheckable(nameof(UserDefaultsService) + "." + nameof(UserDefaultsService.CheckValues), UserDefaultsService.CheckValues, UserDefaultsService.FixValues, 9017),
-                new LaunchCheckable(nameof(LanguageService) + "." + nameof(LanguageService.CheckLocal), LanguageService.CheckLocal, LanguageService.UpdateLanguages, 9002),
-                new LaunchCheckable("StringService." + nameof(ServerStringService.CheckServerStrings), ServerStringService.CheckServerStrings, ServerStringService.FixServerStrings, 9003),
-                new LaunchCheckable(nameof(CountryService) + "." + nameof(CountryService.CheckLocal), CountryService.CheckLocal, CountryService.ForceUpdateCountries, 9005),
-                new LaunchCheckable(nameof(GdprService) + ".Get", GdprService.CheckGdpr, GdprService.Update, 9014),
-                new LaunchCheckable(nameof(GdprService) + "." + nameof(GdprService.ShouldShowGdpr), CheckShouldShowModalGdpr, ShowModalGdpr, 9020),
-                new LaunchCheckable(nameof(PlayerService) + "." + nameof(PlayerService.CheckLocal), PlayerService.CheckLocal, checkLastRead, 9007),
-                new LaunchCheckable(nameof(AnalyticsService) + ".Init", CheckAnalyticsServiceInit, AnalyticsServiceInit, 9021),
-                new LaunchCheckable(nameof(GdprService) + "." + nameof(GdprService.Accept), GdprService.CheckSentConsentToBackend, GdprService.Accept, 9015),
-                new LaunchCheckable(nameof(ConfigService) + "." + nameof(ConfigService.CheckLocal), ConfigService.CheckLocal, ConfigService.UpdateGlobalSettings, 9001),
-                new LaunchCheckable(nameof(PuzzleService) + "." + nameof(PuzzleService.CheckMundosResumos), PuzzleService.CheckMundosResumos, PuzzleService.UpdateMundosResumo, 9004),
-                new LaunchCheckable(nameof(PlayerService) + "." + nameof(PlayerService.CheckDificuldadeDoPuzzle), PlayerService.CheckDificuldadeDoPuzzle, PlayerService.GetPuzzleSettings, 9019),
-                new LaunchCheckable(nameof(PuzzleService) + "." + nameof(PuzzleService.CheckPrimeiroMundo), PuzzleService.CheckPrimeiroMundo, PuzzleService.FixGetPrimeiroMundo, 9006),
-                new LaunchCheckable(nameof(GrupoABService) + "." + nameof(GrupoABService.CheckPlayerAB), GrupoABService.CheckPlayerAB, GrupoABService.Update, 9016),
-                new LaunchCheckable(nameof(DnaService) + "." + nameof(DnaService.CheckLocal), DnaService.CheckLocal, DnaService.Update, 9009),
-                new LaunchCheckable(nameof(AchievementService) + "." + nameof(AchievementService.CheckLocal), AchievementService.CheckLocal, AchievementService.Update, 9010),
-                new LaunchCheckable(nameof(ProductService) + "." + nameof(ProductService.CheckLocal), ProductService.CheckLocal, ProductService.UpdateProducts, 9011),
-                new LaunchCheckable(nameof(PromoService) + "." + nameof(PromoService.Update), PromoService.CheckLocal, PromoService.Update, 9013),
-				new LaunchCheckable("HomeTematica." + nameof(HomeTematicaService.Update), HomeTematicaService.CheckLocal, HomeTematicaService.Update, 9018),
-				new LaunchCheckable(nameof(UserDefaultsService) + "." + nameof(UserDefaultsService.CheckLastVersion), UserDefaultsService.CheckLastVersion, UserDefaultsService.FixLastVersion, 9012),
+                new LaunchCheckable(nameof(UserDefaultsService) + "." + nameof(UserDefaultsService.CheckValues), UserDefaultsService.CheckValues, UserDefaultsService.FixValues, ErrorCode.LAUNCH_USERDEFAULTSSERVICE_FIX_VALUES),
+                new LaunchCheckable(nameof(LanguageService) + "." + nameof(LanguageService.CheckLocal), LanguageService.CheckLocal, LanguageService.UpdateLanguages, ErrorCode.LAUNCH_LANGUAGESERVICE_UPDATELANGUAGES),
+                new LaunchCheckable("StringService." + nameof(ServerStringService.CheckServerStrings), ServerStringService.CheckServerStrings, ServerStringService.FixServerStrings, ErrorCode.LAUNCH_SERVERSTRINGSERVICE_FIXSERVERSTRINGS),
+                new LaunchCheckable(nameof(CountryService) + "." + nameof(CountryService.CheckLocal), CountryService.CheckLocal, CountryService.ForceUpdateCountries, ErrorCode.LAUNCH_COUNTRYSERVICE_UPDATECOUNTRIES),
+                new LaunchCheckable(nameof(GdprService) + ".Get", GdprService.CheckGdpr, GdprService.Update, ErrorCode.LAUNCH_GDPRSERVICE_UPDATE),
+                new LaunchCheckable(nameof(GdprService) + "." + nameof(GdprService.ShouldShowGdpr), CheckShouldShowModalGdpr, ShowModalGdpr, ErrorCode.LAUNCH_GDPRSERVICE_CONSENT_MODAL),
+                new LaunchCheckable(nameof(PlayerService) + "." + nameof(PlayerService.CheckLocal), PlayerService.CheckLocal, checkLastRead, ErrorCode.LAUNCH_PLAYERSERVICE_FIXLOCALWITHFIRSTLOGIN),
+                new LaunchCheckable(nameof(AnalyticsService) + ".Init", CheckAnalyticsServiceInit, AnalyticsServiceInit, ErrorCode.LAUNCH_ANALYTICS_INIT),
+                new LaunchCheckable(nameof(GdprService) + "." + nameof(GdprService.Accept), GdprService.CheckSentConsentToBackend, GdprService.Accept, ErrorCode.LAUNCH_GDPRSERVICE_ACCEPT),
+                new LaunchCheckable(nameof(ConfigService) + "." + nameof(ConfigService.CheckLocal), ConfigService.CheckLocal, ConfigService.UpdateGlobalSettings, ErrorCode.LAUNCH_CONFIGSERVICE_UPDATEGLOBALSETTINGS),
+                new LaunchCheckable(nameof(PuzzleService) + "." + nameof(PuzzleService.CheckMundosResumos), PuzzleService.CheckMundosResumos, PuzzleService.UpdateMundosResumo, ErrorCode.LAUNCH_PUZZLESERVICE_UPDATEMUNDOSRESUMO),
+                new LaunchCheckable(nameof(PlayerService) + "." + nameof(PlayerService.CheckDificuldadeDoPuzzle), PlayerService.CheckDificuldadeDoPuzzle, PlayerService.GetPuzzleSettings, ErrorCode.LAUNCH_PLAYERSERVICE_GET_PUZZLE_SETTINGS),
+                new LaunchCheckable(nameof(PuzzleService) + "." + nameof(PuzzleService.CheckPrimeiroMundo), PuzzleService.CheckPrimeiroMundo, PuzzleService.FixGetPrimeiroMundo, ErrorCode.LAUNCH_PUZZLESERVICE_FIXGETPRIMEIROMUNDO),
+                new LaunchCheckable(nameof(GrupoABService) + "." + nameof(GrupoABService.CheckPlayerAB), GrupoABService.CheckPlayerAB, GrupoABService.Update, ErrorCode.LAUNCH_GRUPOABSERVICE_UPDATE),
+                new LaunchCheckable(nameof(DnaService) + "." + nameof(DnaService.CheckLocal), DnaService.CheckLocal, DnaService.Update, ErrorCode.LAUNCH_DNASERVICE_UPDATE),
+                new LaunchCheckable(nameof(AchievementService) + "." + nameof(AchievementService.CheckLocal), AchievementService.CheckLocal, AchievementService.Update, ErrorCode.LAUNCH_ACHIEVEMENTSERVICE_UPDATE),
+                new LaunchCheckable(nameof(ProductService) + "." + nameof(ProductService.CheckLocal), ProductService.CheckLocal, ProductService.UpdateProducts, ErrorCode.LAUNCH_PRODUCTSERVICE_UPDATEPRODUCTS),
+                new LaunchCheckable(nameof(PromoService) + "." + nameof(PromoService.Update), PromoService.CheckLocal, PromoService.Update, ErrorCode.LAUNCH_PROMOSERVICE_UPDATE),
+				new LaunchCheckable("HomeTematica." + nameof(HomeTematicaService.Update), HomeTematicaService.CheckLocal, HomeTematicaService.Update, ErrorCode.LAUNCH_HOMETEMATICASERVICE_UPDATE),
+				new LaunchCheckable(nameof(UserDefaultsService) + "." + nameof(UserDefaultsService.CheckLastVersion), UserDefaultsService.CheckLastVersion, UserDefaultsService.FixLastVersion, ErrorCode.LAUNCH_USERDEFAULTSSERVICE_UPDATEVERSION),
 			};
 
             CurrentLaunchableBeingTested = -1;
@@ -230,7 +230,7 @@ namespace Velrolia.CodyCross.Controller
                                 AnalyticsService.CrashlyticsLog("[LAUNCH] Gdpr accept fail.");
                                 // A retry reruns Connect, which skips the finished checks and
                                 // shows the consent modal again.
-                                AlertModalManager.Instance.ShowNoInternetModal(null, Connect, 9015);
+                                AlertModalManager.Instance.ShowNoInternetModal(null, Connect, ErrorCode.LAUNCH_GDPRSERVICE_ACCEPT);
                                 return;
                             }
                             FinishConnect();

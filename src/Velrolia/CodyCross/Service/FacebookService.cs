@@ -141,7 +141,7 @@ namespace Velrolia.CodyCross.Service {
                             // cancellations or other errors just report through onLogin.
                             if (!string.IsNullOrEmpty(errorMessage) && errorMessage.StartsWith("Graph API error"))
                             {
-                                AlertModalManager.Instance.ShowNoInternetModal(null, null, 8001);
+                                AlertModalManager.Instance.ShowNoInternetModal(null, null, ErrorCode.SERVICE_FACEBOOK_LOGINGETUSERDATA);
                             }
 
                             HandlingFacebookLoginResponse = false;
@@ -156,7 +156,7 @@ namespace Velrolia.CodyCross.Service {
                     }
                     if (!string.IsNullOrEmpty(errorMessage) && errorMessage.StartsWith("Graph API error"))
                     {
-                        AlertModalManager.Instance.ShowNoInternetModal(null, null, 8002);
+                        AlertModalManager.Instance.ShowNoInternetModal(null, null, ErrorCode.SERVICE_FACEBOOK_LOGIN);
                     }
 
                     HandlingFacebookLoginResponse = false;
@@ -232,7 +232,7 @@ namespace Velrolia.CodyCross.Service {
                         AlertModalManager.Instance.ShowNoInternetModal(() =>
                         {
                             //nothing
-                        }, null, 8003);
+                        }, null, ErrorCode.SERVICE_FACEBOOK_GETUSERDATA_RESOLVEHOST);
                     }
                 }
                 else if (result.ResultDictionary.ContainsKey("error"))
@@ -390,7 +390,7 @@ namespace Velrolia.CodyCross.Service {
                 // The null check sits after response has already been dereferenced above, so only
                 // the Graph API branch applies in practice.
                 if (response == null || (!string.IsNullOrEmpty(response.Error) && response.Error.StartsWith("Graph API error"))) {
-                    AlertModalManager.Instance.ShowNoInternetModal(() => { }, null, 8004);
+                    AlertModalManager.Instance.ShowNoInternetModal(() => { }, null, ErrorCode.SERVICE_FACEBOOK_SHARELINK);
                 }
             });
         }
@@ -402,7 +402,7 @@ namespace Velrolia.CodyCross.Service {
             {
                 if (playerFacebookAppInvite == null)
                 {
-                    AlertModalManager.Instance.ShowNoInternetModal(() => { }, null, 8005);
+                    AlertModalManager.Instance.ShowNoInternetModal(() => { }, null, ErrorCode.SERVICE_FACEBOOK_APPINVITE);
                     callback(false);
                     return;
                 }

@@ -302,7 +302,7 @@ namespace Velrolia.CodyCross.Service
                     AlertModalManager.Instance.ShowNoInternetModal(() =>
                     {
 
-                    }, null, 8010);
+                    }, null, ErrorCode.SERVICE_SHARE_APPINVITE);
                     callback(false);
                     return;
                 }

@@ -280,7 +280,7 @@ namespace Velrolia.CodyCross.Controller.Map
                     }, () =>
                     {
                         CarregarMundo(numeroDoMundo, callback);
-                    }, Localizable.GetTranslation("error_no_internet_change_world"), 7003);
+                    }, Localizable.GetTranslation("error_no_internet_change_world"), ErrorCode.MAPSCENE_LOADWORLD);
                     return;
                 }
 
@@ -349,7 +349,7 @@ namespace Velrolia.CodyCross.Controller.Map
                         AlertModalManager.Instance.ShowError(() =>
                         {
                             GameManager.Instance.ExitScene(scenedata, PreloaderController.LoadMode.EXIT);
-                        }, 7012);
+                        }, ErrorCode.MAPSCENE_ASSETBUNDLE_UNABLETOBUILDMAP);
 
                         // On a failed asset the callback is never invoked, so PostInit and
                         // DelayedMapSetup do not run.
@@ -371,7 +371,7 @@ namespace Velrolia.CodyCross.Controller.Map
                     }, () =>
                     {
                         AskForBundleAndFinishBuild(worldNumber, callback);
-                    }, Localizable.GetTranslation("error_no_internet_change_world"), 7004);
+                    }, Localizable.GetTranslation("error_no_internet_change_world"), ErrorCode.MAPSCENE_ASSETBUNDLELOAD);
 
                     return;
                 }

@@ -163,7 +163,7 @@ namespace Velrolia.CodyCross.Controller.MenuBottom
 				{
 					// Failure is reported as a no-internet modal; the layout is refreshed only
 					// after a successful claim.
-					AlertModalManager.Instance.ShowNoInternetModal(() => {}, null, 7016);
+					AlertModalManager.Instance.ShowNoInternetModal(() => {}, null, ErrorCode.CLAIM_REWARD_INVITE);
 				}
 				else
 				{
@@ -181,7 +181,7 @@ namespace Velrolia.CodyCross.Controller.MenuBottom
 				OverlayController.Instance.Hide("menu_bottom_collect_invited_reward_click");
 				if (!success)
 				{
-					AlertModalManager.Instance.ShowNoInternetModal(() => {}, null, 7017);
+					AlertModalManager.Instance.ShowNoInternetModal(() => {}, null, ErrorCode.CLAIM_REWARD_INVITED);
 				}
 				else
 				{

@@ -82,7 +82,7 @@ namespace Velrolia.CodyCross.Controller.MenuBottom
 				else
 				{
 					OverlayController.Instance.Hide("UNKNOWN");
-					AlertModalManager.Instance.ShowError(null, 8002);
+					AlertModalManager.Instance.ShowError(null, ErrorCode.SERVICE_FACEBOOK_LOGIN);
 				}
 			});
 		}

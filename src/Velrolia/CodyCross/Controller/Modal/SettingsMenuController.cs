@@ -287,7 +287,7 @@ btn2Callback: modal => {
 modal.Hide();
 
 if (!InternetService.Instance.HasInternet()) {
-AlertModalManager.Instance.ShowNoInternetModal(() => {}, null, 7023);
+AlertModalManager.Instance.ShowNoInternetModal(() => {}, null, ErrorCode.SETTINGS_HARDMODE_NOINTERNET);
 ChangeToggleValueWithoutListenerCall(HardModeToggle, OnHardModeChanged);
 return;
 }
@@ -374,7 +374,7 @@ SoundManager.Instance.PlayClickSound();
 // Picking a country needs a connection; without one the picker is never opened.
 if (!InternetService.Instance.HasInternet())
 {
-AlertModalManager.Instance.ShowNoInternetModal(() => {}, null, 7021);
+AlertModalManager.Instance.ShowNoInternetModal(() => {}, null, ErrorCode.SETTINGS_COUNTRY_NOINTERNET);
 return;
 }
 
@@ -460,7 +460,7 @@ else
 FacebookConnectButton.transform.parent.gameObject.SetActive(true);
 FacebookLoadingSpinner.gameObject.SetActive(false);
 
-AlertModalManager.Instance.ShowError(errorCode: 8002);
+AlertModalManager.Instance.ShowError(errorCode: ErrorCode.SERVICE_FACEBOOK_LOGIN);
 }
 });
 }
@@ -547,7 +547,7 @@ btn2Callback: modal => {
 modal.Hide();
 
 if (!InternetService.Instance.HasInternet()) {
-AlertModalManager.Instance.ShowNoInternetModal(() => {}, null, 7022);
+AlertModalManager.Instance.ShowNoInternetModal(() => {}, null, ErrorCode.SETTINGS_LANGUAGE_NOINTERNET);
 return;
 }
 

@@ -60,7 +60,7 @@ namespace Velrolia.CodyCross.Controller.PuzzlePack
 				// An empty result is treated as a failed load; the modal lets the player go back
 				// or retry the whole Init.
 				if (puzzlePackCollections.Count <= 0) {
-					AlertModalManager.Instance.ShowNoInternetModal(OnBack, () => Init(data), 7006);
+					AlertModalManager.Instance.ShowNoInternetModal(OnBack, () => Init(data), ErrorCode.PUZZLEPACKCOLL_NOCOLLECTIONS);
 					return;
 				}
 

@@ -83,7 +83,7 @@ namespace Velrolia.CodyCross.Controller.PuzzlePack {
                         // Retrying calls Init again with the same callback, so the caller's
                         // continuation still runs once loading succeeds.
                         Init(data, callback);
-                    }, 7007);
+                    }, ErrorCode.PUZZLEPACK_NULLPACK);
                 } else {
                     Pack = pack;
                     PackProgress = packProgress;

@@ -292,7 +292,7 @@ namespace Velrolia.CodyCross.Controller.Modal.Collect
                         CollectModalCanvas.SetActive(true);
                         AnalyticsService.CrashlyticsLog("[CollectModalController | #38911] Retrying ClaimDailyReward()");
                         ClaimDailyReward();
-                    }, Localizable.GetTranslation("error_no_internet_daily_reward"), 7018);
+                    }, Localizable.GetTranslation("error_no_internet_daily_reward"), ErrorCode.CLAIM_REWARD_DAILY);
                     return;
                 }
 
@@ -353,7 +353,7 @@ namespace Velrolia.CodyCross.Controller.Modal.Collect
                         CollectModalCanvas.SetActive(true);
                         AnalyticsService.CrashlyticsLog("[CollectModalController | #39116] Retrying CollectDoubleDailyReward()");
                         CollectDoubleDailyReward();
-                    }, canvasMessage, 7019);
+                    }, canvasMessage, ErrorCode.CLAIM_REWARD_DDR);
                 }
             });
         }

@@ -35,7 +35,7 @@ namespace Velrolia.CodyCross.Controller.Modal.Content
                 else
                 {
 					OverlayController.Instance.Hide();
-					AlertModalManager.Instance.ShowError(null, 7013);
+					AlertModalManager.Instance.ShowError(null, ErrorCode.FACEBOOKSPECIAL_LOGIN);
 				}
             });
         }
