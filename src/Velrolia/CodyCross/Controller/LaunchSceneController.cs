@@ -320,8 +320,8 @@ namespace Velrolia.CodyCross.Controller
             // home.
             switch (next)
             {
-                case 0: GoToMotionComicsScene(); break;
-                case 2: GoToPuzzleScene(); break;
+                case MOTION_COMICS_SCENE: GoToMotionComicsScene(); break;
+                case PUZZLE_SCENE: GoToPuzzleScene(); break;
                 default: GoToHomeScene(); break;
             }
         }

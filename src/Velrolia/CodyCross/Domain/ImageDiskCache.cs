@@ -89,7 +89,7 @@ namespace Velrolia.CodyCross.Domain
         /// </summary>
         internal void Touch(long dateAccessed, long epoch)
         {
-            DateAccessed = (int)((dateAccessed - epoch) / 10000000L);
+            DateAccessed = (int)((dateAccessed - epoch) / TimeSpan.TicksPerSecond);
         }
     }
 }

@@ -332,7 +332,7 @@ namespace Velrolia.CodyCross.Service {
 		private static int GetTimeSinceEpoch() {
 			// Whole seconds since 2001-01-01 (10,000,000 ticks per second). For example,
 			// 2021-01-01 gives about 631,152,000, which fits in an int until about 2069.
-			return (int)((DateTime.Now.Ticks - epoch)/10000000L);
+			return (int)((DateTime.Now.Ticks - epoch)/TimeSpan.TicksPerSecond);
 		}
 
 		internal static void Save(AssetBundleCache item) {

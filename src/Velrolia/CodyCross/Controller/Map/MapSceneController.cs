@@ -628,11 +628,11 @@ namespace Velrolia.CodyCross.Controller.Map
                     {
                         if (LanguageService.HardModeAvailable())
                         {
-                            if (option == 0 && PlayerService.GetDevice().PuzzleDifficulty == PuzzleDifficulty.HARD)
+                            if (option == ModalPuzzleFeedbackController.EASIER_INDEX && PlayerService.GetDevice().PuzzleDifficulty == PuzzleDifficulty.HARD)
                             {
                                 modalInvitePuzzlePacks.Show(ModalDifficulty.ModalPackType.EASYMODE);
                             }
-                            else if (option == 1 && PlayerService.GetDevice().PuzzleDifficulty == PuzzleDifficulty.REGULAR)
+                            else if (option == ModalPuzzleFeedbackController.HARDER_INDEX && PlayerService.GetDevice().PuzzleDifficulty == PuzzleDifficulty.REGULAR)
                             {
                                 modalInvitePuzzlePacks.Show(ModalDifficulty.ModalPackType.HARDMODE);
                             }

@@ -91,11 +91,11 @@ namespace Velrolia.CodyCross.Controller.Map
 			// from being pressed in that state.
 			int feedbackStatus = -1;
 			if (    FeedbackOptions.ActiveToggles().FirstOrDefault() == OptionEasier    ) {
-				feedbackStatus = 0;
+				feedbackStatus = EASIER_INDEX;
 			} else if (   FeedbackOptions.ActiveToggles().FirstOrDefault() == OptionHarder   ) {
-				feedbackStatus = 1;
+				feedbackStatus = HARDER_INDEX;
 			} else if (    FeedbackOptions.ActiveToggles().FirstOrDefault() == OptionOk   ) {
-				feedbackStatus = 2;
+				feedbackStatus = OK_INDEX;
 			}
 
 			PlayerService.ResponderModalFeedback (feedbackStatus);

@@ -31,7 +31,7 @@ namespace Velrolia.CodyCross.DataMapper.Repository
         {
             // Ticks are 100 ns, so dividing by 10,000,000 gives seconds. Local time is used, so
             // stored times must be in local time too.
-            var now = ((DateTime.Now.Ticks - epoch) / 10000000);
+            var now = ((DateTime.Now.Ticks - epoch) / TimeSpan.TicksPerSecond);
             var images = Collection.FindAll()
                 .Where(m => m.DateAccessed + m.Lifetime < now)
                 .ToList();
@@ -40,7 +40,7 @@ namespace Velrolia.CodyCross.DataMapper.Repository
 
         public List<ImageDiskCache> GetVeryOldCacheItems(long epoch)
         {
-            var now = ((DateTime.Now.Ticks - epoch) / 10000000);
+            var now = ((DateTime.Now.Ticks - epoch) / TimeSpan.TicksPerSecond);
             var images = Collection.FindAll()
                 .Where(m => m.DateAccessed + (2 * m.Lifetime) < now)
                 .ToList();
