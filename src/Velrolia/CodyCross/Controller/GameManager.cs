@@ -75,8 +75,8 @@ namespace Velrolia.CodyCross.Controller {
 			Instance.OnApplicationStart ();
 			var type = SceneController.Current.GetType ();
 			// GetDataType may be inherited from a base controller class, hence FlattenHierarchy.
-			var inner = type.GetMethod ("GetDataType", System.Reflection.BindingFlags.Public | System.Reflection.BindingFlags.Static | System.Reflection.BindingFlags.FlattenHierarchy);
-			Type dataType = (Type) inner.Invoke (null, null);
+			var getDataTypeMethod = type.GetMethod ("GetDataType", System.Reflection.BindingFlags.Public | System.Reflection.BindingFlags.Static | System.Reflection.BindingFlags.FlattenHierarchy);
+			Type dataType = (Type) getDataTypeMethod.Invoke (null, null);
 			try {
 				SceneData data = (SceneData)Activator.CreateInstance (dataType);
 				// The first scene is loaded by Unity rather than LoadScene, so its data is pushed
@@ -209,12 +209,12 @@ namespace Velrolia.CodyCross.Controller {
 			}
 
 			SceneStack.Pop ();
-			SceneData data2 = SceneStack.Peek ();
-			AnalyticsService.CrashlyticsLog ("[SCENE]  - Returning to : ", data2);
+			SceneData toScene = SceneStack.Peek ();
+			AnalyticsService.CrashlyticsLog ("[SCENE]  - Returning to : ", toScene);
 
 			PreloaderController.Instance.Show (preloaderMode, delegate {
-				StartCoroutine (BeginLoadingScene (data2, result, LoadSceneMode.Single, delegate {
-					SceneController.Current.MasterInitResult(data2, result);
+				StartCoroutine (BeginLoadingScene (toScene, result, LoadSceneMode.Single, delegate {
+					SceneController.Current.MasterInitResult(toScene, result);
 				}));
 			}, preloaderDelay, true);
 		}

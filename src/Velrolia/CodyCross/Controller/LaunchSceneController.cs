@@ -90,7 +90,7 @@ namespace Velrolia.CodyCross.Controller
         {
             // FirstLogin is read before the player fix runs, so it reflects the state before this
             // login is recorded.
-            Action<Action<bool>> checkLastRead = (Action<bool> callback) =>
+            Action<Action<bool>> fixPlayerLocal = (Action<bool> callback) =>
             {
                 FirstLogin = !UserDefaultsService.DidLoginOnce();
                 PlayerService.FixLocalWithFirstLogin(callback);
@@ -105,7 +105,7 @@ namespace Velrolia.CodyCross.Controller
                 new LaunchCheckable(nameof(CountryService) + "." + nameof(CountryService.CheckLocal), CountryService.CheckLocal, CountryService.ForceUpdateCountries, ErrorCode.LAUNCH_COUNTRYSERVICE_UPDATECOUNTRIES),
                 new LaunchCheckable(nameof(GdprService) + ".Get", GdprService.CheckGdpr, GdprService.Update, ErrorCode.LAUNCH_GDPRSERVICE_UPDATE),
                 new LaunchCheckable(nameof(GdprService) + "." + nameof(GdprService.ShouldShowGdpr), CheckShouldShowModalGdpr, ShowModalGdpr, ErrorCode.LAUNCH_GDPRSERVICE_CONSENT_MODAL),
-                new LaunchCheckable(nameof(PlayerService) + "." + nameof(PlayerService.CheckLocal), PlayerService.CheckLocal, checkLastRead, ErrorCode.LAUNCH_PLAYERSERVICE_FIXLOCALWITHFIRSTLOGIN),
+                new LaunchCheckable(nameof(PlayerService) + "." + nameof(PlayerService.CheckLocal), PlayerService.CheckLocal, fixPlayerLocal, ErrorCode.LAUNCH_PLAYERSERVICE_FIXLOCALWITHFIRSTLOGIN),
                 new LaunchCheckable(nameof(AnalyticsService) + ".Init", CheckAnalyticsServiceInit, AnalyticsServiceInit, ErrorCode.LAUNCH_ANALYTICS_INIT),
                 new LaunchCheckable(nameof(GdprService) + "." + nameof(GdprService.Accept), GdprService.CheckSentConsentToBackend, GdprService.Accept, ErrorCode.LAUNCH_GDPRSERVICE_ACCEPT),
                 new LaunchCheckable(nameof(ConfigService) + "." + nameof(ConfigService.CheckLocal), ConfigService.CheckLocal, ConfigService.UpdateGlobalSettings, ErrorCode.LAUNCH_CONFIGSERVICE_UPDATEGLOBALSETTINGS),

@@ -320,38 +320,38 @@ namespace Velrolia.CodyCross.Domain
 				// views give a negative index and fall through to the zero cooldown below.
 				var index = adViews - 1;
 
-				var l = new List<int>();
+				var cooldowns = new List<int>();
 				// Both thresholds are inclusive: a balance equal to the min takes the under-range
 				// list and one equal to the max takes the above-range list. If the min is not
 				// below the max, the middle list is never reached.
 				if(tokens <= TokensThresholdForCooldownRangeMin)
 				{
-					l = CooldownValuesUnderThresholdRangeMin;
+					cooldowns = CooldownValuesUnderThresholdRangeMin;
 				}
 				else if(tokens >= TokensThresholdForCooldownRangeMax)
 				{
-					l = CooldownValuesAboveThresholdRangeMax;
+					cooldowns = CooldownValuesAboveThresholdRangeMax;
 				}
 				else
 				{
-					l = CooldownValuesInThresholdRange;
+					cooldowns = CooldownValuesInThresholdRange;
 				}
 
 				// An empty list or a view count below one means no cooldown at all.
-				if(index < 0 || l.Count <= 0)
+				if(index < 0 || cooldowns.Count <= 0)
 				{
 					return 0;
 				}
 
 				// Views beyond the configured steps keep repeating the last value, so a list [0,
 				// 30, 60] returns 60 for the fourth and every later view.
-				if(l.Count <= index)
+				if(cooldowns.Count <= index)
 				{
-					return l[l.Count - 1];
+					return cooldowns[cooldowns.Count - 1];
 				}
 				else
 				{
-					return l[index];
+					return cooldowns[index];
 				}
 			}
 		}

@@ -856,15 +856,15 @@ namespace Velrolia.CodyCross.Domain
         /// </summary>
         public List<SlotParaPropagar> Propagar(Cifra cifra)
         {
-            List<string> slotsRevelados = new List<string>();
+            List<string> letrasReveladas = new List<string>();
             List<SlotParaPropagar> propagacao = new List<SlotParaPropagar>();
 
             foreach (Slot slot in cifra.Slots)
             {
-                if (!slotsRevelados.Contains(slot.LetraCorreta))
+                if (!letrasReveladas.Contains(slot.LetraCorreta))
                 {
                     propagacao.AddRange(CarregarPropagacoes(slot));
-                    slotsRevelados.Add(slot.LetraCorreta);
+                    letrasReveladas.Add(slot.LetraCorreta);
                 }
             }
 
@@ -875,15 +875,15 @@ namespace Velrolia.CodyCross.Domain
 
         public List<SlotParaPropagar> PropagarRespostaPrincipal()
         {
-            List<string> slotsRevelados = new List<string>();
+            List<string> letrasReveladas = new List<string>();
             List<SlotParaPropagar> propagacao = new List<SlotParaPropagar>();
 
             foreach (Slot slot in SlotsDaRespostaPrincipal)
             {
-                if (!slotsRevelados.Contains(slot.LetraCorreta))
+                if (!letrasReveladas.Contains(slot.LetraCorreta))
                 {
                     propagacao.AddRange(CarregarPropagacoes(slot));
-                    slotsRevelados.Add(slot.LetraCorreta);
+                    letrasReveladas.Add(slot.LetraCorreta);
                 }
             }
 

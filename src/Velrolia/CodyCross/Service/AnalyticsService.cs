@@ -620,8 +620,8 @@ namespace Velrolia.CodyCross.Service
         /// </summary>
         internal static string StringPuzzleDetalhada(int numeroMundo, int numeroGrupo, int numeroFase)
         {
-            const string formatPapaano = "M {0:D2} | G {1:D2} | F {2:D2}";
-            string result = string.Format(formatPapaano, numeroMundo, numeroGrupo, numeroFase);
+            const string formato = "M {0:D2} | G {1:D2} | F {2:D2}";
+            string result = string.Format(formato, numeroMundo, numeroGrupo, numeroFase);
             return result;
         }
 

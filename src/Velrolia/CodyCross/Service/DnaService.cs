@@ -110,21 +110,21 @@ namespace Velrolia.CodyCross.Service
             PlayerDna oldPlayerDna = Get();
             Language language = LanguageService.GetLanguage();
             // The current local puzzle number is attached to every analytics event as context.
-            int info = PlayerService.CarregarProgressoLocal(language.Id).NumeroDoPuzzle;
+            int numeroDoPuzzle = PlayerService.CarregarProgressoLocal(language.Id).NumeroDoPuzzle;
             if (oldPlayerDna != null)
             {
 				if (oldPlayerDna.Comprador != newPlayerDna.Comprador)
-                    AnalyticsService.PlayerDnaComprador(newPlayerDna.Comprador, info);
+                    AnalyticsService.PlayerDnaComprador(newPlayerDna.Comprador, numeroDoPuzzle);
                 if (oldPlayerDna.VeRwd != newPlayerDna.VeRwd)
-                    AnalyticsService.PlayerDnaJaViuRewarded(Convert.ToInt32(newPlayerDna.VeRwd), info);
+                    AnalyticsService.PlayerDnaJaViuRewarded(Convert.ToInt32(newPlayerDna.VeRwd), numeroDoPuzzle);
 
                 if (oldPlayerDna.VeInter != newPlayerDna.VeInter)
-                    AnalyticsService.PlayerDnaVeInterstitial(Convert.ToInt32(newPlayerDna.VeInter), info);
+                    AnalyticsService.PlayerDnaVeInterstitial(Convert.ToInt32(newPlayerDna.VeInter), numeroDoPuzzle);
 
                 if (oldPlayerDna.Assinante != newPlayerDna.Assinante)
-                    AnalyticsService.PlayerDnaAssinante(newPlayerDna.Assinante, info);
+                    AnalyticsService.PlayerDnaAssinante(newPlayerDna.Assinante, numeroDoPuzzle);
                 if (oldPlayerDna.Googler != newPlayerDna.Googler)
-                    AnalyticsService.PlayerDnaGoogler(Convert.ToInt32(newPlayerDna.Googler), info);
+                    AnalyticsService.PlayerDnaGoogler(Convert.ToInt32(newPlayerDna.Googler), numeroDoPuzzle);
             }
             using (Session session = new Session())
             {
@@ -140,8 +140,8 @@ namespace Velrolia.CodyCross.Service
             DnaConfig dnaConfig;
             using (Session session = new Session())
             {
-                DnaConfigRepository playerDnaRepository = new DnaConfigRepository(session);
-                dnaConfig = playerDnaRepository.Get();
+                DnaConfigRepository dnaConfigRepository = new DnaConfigRepository(session);
+                dnaConfig = dnaConfigRepository.Get();
                 if (dnaConfig == null)
                 {
                     dnaConfig = new DnaConfig();
@@ -157,8 +157,8 @@ namespace Velrolia.CodyCross.Service
             DnaConfig dnaConfig;
             using (Session session = new Session())
             {
-                DnaConfigRepository playerDnaRepository = new DnaConfigRepository(session);
-                dnaConfig = playerDnaRepository.Get();
+                DnaConfigRepository dnaConfigRepository = new DnaConfigRepository(session);
+                dnaConfig = dnaConfigRepository.Get();
                 if (dnaConfig == null)
                 {
                     dnaConfig = new DnaConfig();

@@ -127,7 +127,7 @@ namespace Velrolia.CodyCross.Service
             HistoricoDeVersoes historicoDeVersoes = PlayerService.GetHistoricoDeVersoes();
 
             string playerId = string.Empty;
-            string facebookId = string.Empty;
+            string connectedToFacebook = string.Empty;
             string country = string.Empty;
             string assinante = string.Empty;
             string buyer = string.Empty;
@@ -136,7 +136,7 @@ namespace Velrolia.CodyCross.Service
             {
                 playerId = player.Id.ToString();
                 // Reports only whether a Facebook id exists, never the id itself.
-                facebookId = player.FacebookId == null || player.FacebookId.Equals(string.Empty) ? "No" : "Yes";
+                connectedToFacebook = player.FacebookId == null || player.FacebookId.Equals(string.Empty) ? "No" : "Yes";
             }
             if (CountryService.GetCountry() != null)
                 country = CountryService.GetCountry().CountryCode;
@@ -164,7 +164,7 @@ namespace Velrolia.CodyCross.Service
             body.Append("PlayerID: ");
             body.AppendLine(playerId);
             body.Append("Connected to Facebook: ");
-            body.AppendLine(facebookId);
+            body.AppendLine(connectedToFacebook);
             body.Append("Device Language: ");
             body.AppendLine(DeviceInfo.GetLocale().Code);
             body.Append("Language: ");

@@ -166,9 +166,9 @@ namespace Velrolia.CodyCross.Service {
             // Set just before the SDK call so the app knows the next loss of focus comes from the
             // login screen; the login callback clears it again.
             AppHiddenByFacebook = true;
-            FB.LogInWithReadPermissions(new List<string> { "public_profile", "email", "user_friends" }, callback: (IGraphResult) =>
+            FB.LogInWithReadPermissions(new List<string> { "public_profile", "email", "user_friends" }, callback: (result) =>
             {
-                callback(IGraphResult);
+                callback(result);
             });
         }
 

@@ -65,8 +65,8 @@ namespace Velrolia.CodyCross.Service
                 player = playerRepository.GetPlayer();
                 ScheduledConsumableRepository scheduledConsumableRepository = new ScheduledConsumableRepository(session);
                 int quantidadeDePowerupsAgendados = scheduledConsumableRepository.Count();
-                GlobalSettingsRepository globalSettingsPepository = new GlobalSettingsRepository(session);
-                GlobalSettings globalSettings = globalSettingsPepository.Get();
+                GlobalSettingsRepository globalSettingsRepository = new GlobalSettingsRepository(session);
+                GlobalSettings globalSettings = globalSettingsRepository.Get();
                 if (player != null && globalSettings != null)
                 {
                     // The adjustment is made only on the returned object and is never saved, so
@@ -790,8 +790,8 @@ namespace Velrolia.CodyCross.Service
             // The server must build this string in exactly the same order and with the same
             // literal pieces, including the leading space and the ";...;" around the phases, or
             // the hash will not match.
-            string md5 = " " + player.Token + language.Id + "fase=" + progressoLocal.Mundo + "mundo:" + String.Format(";{0};", fasesString) + ts + progressoLocal.GrupoDeFases;
-            string hash = Util.Hash.MD5Helper.CalculateMD5Hash(md5);
+            string toHash = " " + player.Token + language.Id + "fase=" + progressoLocal.Mundo + "mundo:" + String.Format(";{0};", fasesString) + ts + progressoLocal.GrupoDeFases;
+            string hash = Util.Hash.MD5Helper.CalculateMD5Hash(toHash);
 
             // Fazer a chamada ao backend
             WWWForm form = new WWWForm();

@@ -373,8 +373,8 @@ namespace Velrolia.CodyCross.Service
 
 			using (Session session = new Session())
 			{
-				MundoRepository mundoResumoRepository = new MundoRepository(session);
-				mundoLocal = mundoResumoRepository.GetMundoByNumeroAndLanguage(numeroDoMundo, language.Id);
+				MundoRepository mundoRepository = new MundoRepository(session);
+				mundoLocal = mundoRepository.GetMundoByNumeroAndLanguage(numeroDoMundo, language.Id);
 			}
 
 			return mundoLocal;

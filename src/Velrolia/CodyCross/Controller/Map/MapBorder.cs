@@ -39,38 +39,38 @@ namespace Velrolia.CodyCross.Controller.Map {
             changeLevelTrans.SetActive(false);
             comingSoonTrans.SetActive(true);
 
-            MundoCountdown mountdown =  PuzzleService.GetMundoCountdown();
+            MundoCountdown countdown =  PuzzleService.GetMundoCountdown();
             var message = Localizable.GetTranslation("map_more_levels");
 
             // Without countdown data, the generic "more levels" text stays.
-            if (mountdown != null)
+            if (countdown != null)
             {
-                if (mountdown.NovosMundos)
+                if (countdown.NovosMundos)
                 {
                     message = Localizable.GetTranslation("map_puzzles_available_now");
                     BtnUpdateNow.gameObject.SetActive(true);
                 }
-                else if (mountdown.UnlockDate > System.DateTime.Now)
+                else if (countdown.UnlockDate > System.DateTime.Now)
                 {
                     BtnUpdateNow.gameObject.SetActive(false);
 
                     LocaleWrapper systemLocale = DeviceInfo.GetLocale();
 
-                    CultureInfo szCulture;
+                    CultureInfo culture;
                     try
                     {
                         // Builds a culture such as "en-US" from the device locale to format the
                         // date; an invalid pair falls back to pt-BR.
-                        szCulture = new CultureInfo(string.Format("{0}-{1}", systemLocale.Language, systemLocale.Country));
+                        culture = new CultureInfo(string.Format("{0}-{1}", systemLocale.Language, systemLocale.Country));
                     }
                     catch
                     {
-                        szCulture = new CultureInfo(string.Format("pt-BR"));
+                        culture = new CultureInfo(string.Format("pt-BR"));
                     }
 
                     // The date uses the short "d" pattern of that culture and is coloured with
                     // rich text.
-                    message = Localizable.GetTranslation("map_estimated_puzzles")+"\n<color=#29ECFE>"+mountdown.UnlockDate.ToString("d", szCulture)+" </color>";
+                    message = Localizable.GetTranslation("map_estimated_puzzles")+"\n<color=#29ECFE>"+countdown.UnlockDate.ToString("d", culture)+" </color>";
                 }
             }
 

@@ -51,9 +51,9 @@ namespace Velrolia.CodyCross.Controller.Map
 
 			foreach (ModalNovosPacksPack pack in modal.Packs)
 			{
-				ModalNewPacksPack newPackPrefab = Instantiate<ModalNewPacksPack>(this.ModalNewPacksPackPrefab, this.PacksContainer);
+				ModalNewPacksPack newPack = Instantiate<ModalNewPacksPack>(this.ModalNewPacksPackPrefab, this.PacksContainer);
 
-				newPackPrefab.Init(pack);
+				newPack.Init(pack);
 			}
 
 			// The alpha is set to zero first so the fade-in always starts from transparent.

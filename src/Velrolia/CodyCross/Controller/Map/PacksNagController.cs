@@ -60,13 +60,13 @@ namespace Velrolia.CodyCross.Controller.Map
         public void Init()
         {
             bool PacksPagos = LanguageService.PacksPagosDisponiveisComGrupoAB();
-            bool NagMostrado = UserDefaultsService.HasPlayerEnteredPackCollectionScreen();
+            bool EntrouNaColecaoDePacks = UserDefaultsService.HasPlayerEnteredPackCollectionScreen();
             int HorasSemNag = UserDefaultsService.GetHoursSinceLastPackNagShow();
             int HorasQueEstaDemorando = ConfigService.GetGlobalSettings().MapPackNagShowDelayInHours;
             
             if (PacksPagos)
             {
-                if (!NagMostrado || (NagMostrado && HorasSemNag >= HorasQueEstaDemorando))
+                if (!EntrouNaColecaoDePacks || (EntrouNaColecaoDePacks && HorasSemNag >= HorasQueEstaDemorando))
                 {
                     // Marked as seen before the delayed Show runs, so leaving the map during the
                     // delay still counts as a showing.

@@ -52,7 +52,7 @@ namespace Velrolia.CodyCross.Controller.Modal
             Action<AlertModalController> btnCloseCallback = null, bool showBtnClose = true, bool showBtnContact = false, int errorCode = 0, bool isConnected = false,
             Action<AlertModalController> btn1Callback = null, Action<AlertModalController> btn2Callback = null, Action<AlertModalController> btn3Callback = null,
             string btn1Text = "", string btn2Text = "", string btn3Text = "", bool isFacebook = false,
-            Action<BaseEventData, AlertModalController, bool> btn1ReleaseCallback = null)
+            Action<BaseEventData, AlertModalController, bool> btn1HoldCallback = null)
         {
             AnalyticsService.CrashlyticsLog("[ALERTMODAL] Build " + modalIdentifier + " content modal");
             // Clears earlier text or content first, so a rebuilt modal never shows two bodies at
@@ -60,7 +60,7 @@ namespace Velrolia.CodyCross.Controller.Modal
             RemoveContent();
             Content = Instantiate(content, ContentContainer.transform, false);
             Content.SetActive(true);
-            Build(title, btnCloseCallback, showBtnClose, showBtnContact, errorCode, isConnected, btn1Callback, btn2Callback, btn3Callback, btn1Text, btn2Text, btn3Text, isFacebook, btn1ReleaseCallback);
+            Build(title, btnCloseCallback, showBtnClose, showBtnContact, errorCode, isConnected, btn1Callback, btn2Callback, btn3Callback, btn1Text, btn2Text, btn3Text, isFacebook, btn1HoldCallback);
         }
 
         /// <summary>

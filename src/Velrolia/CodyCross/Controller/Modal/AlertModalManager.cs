@@ -334,12 +334,12 @@ namespace Velrolia.CodyCross.Controller.Modal
                 });
 
             var content = alert.Content;
-            var scroll = content.GetComponent<Content.ModalResetProgressContentController>();
-            scroll.SetAlertReference(alert);
+            var resetContent = content.GetComponent<Content.ModalResetProgressContentController>();
+            resetContent.SetAlertReference(alert);
             // The region returned by the content is reparented under the modal root, keeping its
             // world position, and placed as the first sibling so it draws behind the other
             // children.
-            var successRegion = scroll.AddToFadeOut(alert.Btn1Container, alert.Btn2Container);
+            var successRegion = resetContent.AddToFadeOut(alert.Btn1Container, alert.Btn2Container);
             successRegion.transform.SetParent(alert.transform, true);
             successRegion.transform.SetAsFirstSibling();
             

@@ -53,8 +53,8 @@ namespace Velrolia.CodyCross.Controller.Modal
 			// The native frame is in screen pixels, so the canvas-space offset is multiplied by
 			// the canvas scale factor, and the view fills the space from that point to the bottom
 			// of the screen.
-			float num = (float)Screen.height + rect.position.y * canvasScaleFactor;
-			WebView.Frame = new Rect(0f, num, Screen.width, (float)Screen.height - num);
+			float frameY = (float)Screen.height + rect.position.y * canvasScaleFactor;
+			WebView.Frame = new Rect(0f, frameY, Screen.width, (float)Screen.height - frameY);
 			print("[FAQ BEGIN]");
 			print("x:" + WebView.Frame.x);
 			print("y:" + WebView.Frame.y);

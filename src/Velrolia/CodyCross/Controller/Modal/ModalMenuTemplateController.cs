@@ -49,7 +49,7 @@ namespace Velrolia.CodyCross.Controller.Modal
         /// The canvas stays disabled for the first 0.1 s so the content is not drawn before the
         /// slide starts. The input blocker is removed only after the 0.3 s slide and fade end.
         /// </summary>
-        public void Show(GameObject menuType, string modalTitle)
+        public void Show(GameObject contentPrefab, string modalTitle)
         {
             Show();
 
@@ -78,7 +78,7 @@ namespace Velrolia.CodyCross.Controller.Modal
             }
             
             //Generate modal content
-            Content = Instantiate(menuType, ScrollView.transform, false);
+            Content = Instantiate(contentPrefab, ScrollView.transform, false);
             Content.GetComponent<ModalMenuContentController>().SetModalMenu(this);
             ScrollView.content = Content.GetComponent<RectTransform>();
             ModalTitle.text = modalTitle;

@@ -78,7 +78,7 @@ namespace Velrolia.CodyCross.Controller.Modal
             Load(Menu.ShopMenu, Localizable.GetTranslation("store_title"));
         }
 
-        private void Load(GameObject menuType, string modalTitle)
+        private void Load(GameObject contentPrefab, string modalTitle)
         {
             AnalyticsService.CrashlyticsLog("[MODAL] Load called for Modal: " + modalTitle);
 
@@ -91,7 +91,7 @@ namespace Velrolia.CodyCross.Controller.Modal
                 Destroy(Content);
             }
             _instance.gameObject.SetActive(true);
-            Content = Instantiate(menuType, ScrollView.transform, false);
+            Content = Instantiate(contentPrefab, ScrollView.transform, false);
             // Point the scroll view at the new content, or scrolling would act on the destroyed
             // one.
             ScrollView.content = Content.GetComponent<RectTransform>();
@@ -135,11 +135,11 @@ namespace Velrolia.CodyCross.Controller.Modal
 
             // Settings handles back itself and closes the modal only through the callback. Content
             // must be loaded here.
-            SettingsMenuController stc = Content.GetComponent<SettingsMenuController>();
+            SettingsMenuController settingsMenuController = Content.GetComponent<SettingsMenuController>();
 
-            if(stc != null)
+            if(settingsMenuController != null)
             {
-                stc.Back(() => this.Unload());
+                settingsMenuController.Back(() => this.Unload());
             }
             else
             {

@@ -95,15 +95,15 @@ namespace Velrolia.CodyCross.Controller.Modal
             SwapSequence.Insert(0f, InfoSwapButton.GetComponent<Image>().DOFade(0f, 0.18f));
             SwapSequence.Insert(0f,
                 InfoSwapButton.GetComponent<RectTransform>().DOLocalRotate(new Vector3(0f, 0f, -360f), 0.3f, RotateMode.FastBeyond360));
-            var actionRectPosition = ActionButton.GetComponent<RectTransform>();
+            var actionRect = ActionButton.GetComponent<RectTransform>();
             SwapSequence.Insert(0f,
-                actionRectPosition.DOLocalMoveY(actionRectPosition.localPosition.y + 40f, 0.3f)
+                actionRect.DOLocalMoveY(actionRect.localPosition.y + 40f, 0.3f)
                     .SetEase(Ease.InOutSine));
             SwapSequence.Insert(0f, ActionButton.GetComponent<Image>().DOFade(0f, 0.3f));
             SwapSequence.Insert(0f, ActionButtonText.DOFade(0f, .3f));
-            var tokenCoordinates = TokenImg.GetComponent<RectTransform>();
+            var tokenRect = TokenImg.GetComponent<RectTransform>();
             SwapSequence.Insert(0f,
-                tokenCoordinates.DOLocalMoveY(tokenCoordinates.localPosition.y + 30f, 0.3f)
+                tokenRect.DOLocalMoveY(tokenRect.localPosition.y + 30f, 0.3f)
                     .SetEase(Ease.InOutSine));
             SwapSequence.Insert(0f, TokenImg.DOFade(0f, .3f));
 

@@ -256,16 +256,16 @@ namespace Velrolia.CodyCross.Controller.Modal
 			// fewer paid packs fit there.
 			if (free.CanSeePlacement)
 			{
-				FreeRewardController freeTokenPrefab;
+				FreeRewardController freeTokenItem;
 				if(TabletMode)
 				{
-					freeTokenPrefab = Instantiate(TabletFreeTokensShopItemPrefab, TokensLineHolder1st).GetComponent<FreeRewardController>();
+					freeTokenItem = Instantiate(TabletFreeTokensShopItemPrefab, TokensLineHolder1st).GetComponent<FreeRewardController>();
 				}
 				else
 				{
-					freeTokenPrefab = Instantiate(FreeTokensShopItemPrefab, TokensLineHolder1st).GetComponent<FreeRewardController>();
+					freeTokenItem = Instantiate(FreeTokensShopItemPrefab, TokensLineHolder1st).GetComponent<FreeRewardController>();
 				}
-				freeTokenPrefab.Setup(true, ShopMenuTop);
+				freeTokenItem.Setup(true, ShopMenuTop);
 			}
 
 			GameObject TokensPrefabToSet = TabletMode ? TabletTokensShopItemPrefab : TokensShopItemPrefab;
@@ -337,19 +337,19 @@ namespace Velrolia.CodyCross.Controller.Modal
 				Product annual = null;
 				// Matching uses storeSpecificId, the id on the platform store, not the cross-store
 				// definition id.
-				foreach (var unused in assinaturasProduct)
+				foreach (var product in assinaturasProduct)
 				{
-					if (unused.definition.storeSpecificId.Equals(SubscriptionWeeklyProductId))
+					if (product.definition.storeSpecificId.Equals(SubscriptionWeeklyProductId))
 					{
-						weekly = unused;
+						weekly = product;
 					} 
-					else if (unused.definition.storeSpecificId.Equals(SubscriptionMonthlyProductId))
+					else if (product.definition.storeSpecificId.Equals(SubscriptionMonthlyProductId))
 					{
-						monthly = unused;
+						monthly = product;
 					}
-					else if (unused.definition.storeSpecificId.Equals(SubscriptionAnnuallyProductId))
+					else if (product.definition.storeSpecificId.Equals(SubscriptionAnnuallyProductId))
 					{
-						annual = unused;
+						annual = product;
 					}
 				}
 

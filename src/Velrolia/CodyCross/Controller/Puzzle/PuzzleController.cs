@@ -1335,13 +1335,13 @@ namespace Velrolia.CodyCross.Controller.Puzzle
 
                     if (wordHeight > 0f)
                     {
-                        var controller = SlotsDaRespostaPrincipalControllers[i - 1].GetComponent<RectTransform>();
+                        var slotRect = SlotsDaRespostaPrincipalControllers[i - 1].GetComponent<RectTransform>();
 
-                        SpawnParticle(ParticleWon1Prefab, particleWidth, wordHeight, controller.anchoredPosition.x,
-                            slotClone.GetComponent<RectTransform>().anchoredPosition.y + controller.sizeDelta.y / 2,
+                        SpawnParticle(ParticleWon1Prefab, particleWidth, wordHeight, slotRect.anchoredPosition.x,
+                            slotClone.GetComponent<RectTransform>().anchoredPosition.y + slotRect.sizeDelta.y / 2,
                             particleHolder);
-                        SpawnParticle(ParticleWon2Prefab, particleWidth, wordHeight, controller.anchoredPosition.x,
-                            slotClone.GetComponent<RectTransform>().anchoredPosition.y + controller.sizeDelta.y / 2,
+                        SpawnParticle(ParticleWon2Prefab, particleWidth, wordHeight, slotRect.anchoredPosition.x,
+                            slotClone.GetComponent<RectTransform>().anchoredPosition.y + slotRect.sizeDelta.y / 2,
                             particleHolder);
                     }
 
@@ -1351,14 +1351,14 @@ namespace Velrolia.CodyCross.Controller.Puzzle
 
             if (wordHeight > 0f)
             {
-                var controller = SlotsDaRespostaPrincipalControllers[SlotsDaRespostaPrincipalControllers.Count - 1].GetComponent<RectTransform>();
+                var slotRect = SlotsDaRespostaPrincipalControllers[SlotsDaRespostaPrincipalControllers.Count - 1].GetComponent<RectTransform>();
 
                 // The last word has no following row, so the trailing spacing is taken off its
                 // height.
-                SpawnParticle(ParticleWon1Prefab, particleWidth, wordHeight - cifraSpacing, controller.anchoredPosition.x,
-                    slotClone.GetComponent<RectTransform>().anchoredPosition.y - controller.sizeDelta.y / 2, particleHolder);
-                SpawnParticle(ParticleWon2Prefab, particleWidth, wordHeight - cifraSpacing, controller.anchoredPosition.x,
-                    slotClone.GetComponent<RectTransform>().anchoredPosition.y - controller.sizeDelta.y / 2, particleHolder);
+                SpawnParticle(ParticleWon1Prefab, particleWidth, wordHeight - cifraSpacing, slotRect.anchoredPosition.x,
+                    slotClone.GetComponent<RectTransform>().anchoredPosition.y - slotRect.sizeDelta.y / 2, particleHolder);
+                SpawnParticle(ParticleWon2Prefab, particleWidth, wordHeight - cifraSpacing, slotRect.anchoredPosition.x,
+                    slotClone.GetComponent<RectTransform>().anchoredPosition.y - slotRect.sizeDelta.y / 2, particleHolder);
             }
 
             // The scroll, then the clone cleanup and the final callback, run on their own chain,

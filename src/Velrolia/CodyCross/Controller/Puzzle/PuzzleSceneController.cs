@@ -441,15 +441,15 @@ namespace Velrolia.CodyCross.Controller.Puzzle
 
             // The picker lists each clue's hint in the same order as Cifras, so the picked index
             // sq maps straight back into Cifras.
-            var cifras = PuzzleController.Puzzle.Cifras.Select(c => c.Dica);
+            var dicas = PuzzleController.Puzzle.Cifras.Select(c => c.Dica);
             Cifra selectedCifra = null;
             string selectedReason = string.Empty;
 
             ReportWordPickerView.Setup(
                                     Localizable.GetTranslation(
                                             "pickerview_report_words_cifras_iphone"),
-                                    cifras.ToList(),
-                                    cifras.First(), sq =>
+                                    dicas.ToList(),
+                                    dicas.First(), sq =>
                                     {
                                         selectedCifra = PuzzleController.Puzzle.Cifras[sq];
 

@@ -196,10 +196,10 @@ namespace Velrolia.CodyCross.Controller.Puzzle
 
 		public void OnPointerEnter(PointerEventData eventData)
 		{
-			var dragColor = eventData.pointerDrag;
+			var draggedObject = eventData.pointerDrag;
 
 			// Only drags of a power-up trigger hover; other drags over a slot are ignored.
-			if (dragColor == null || dragColor.GetComponent<PowerUpController>() == null)
+			if (draggedObject == null || draggedObject.GetComponent<PowerUpController>() == null)
 			{
 				return;
 			}
@@ -212,9 +212,9 @@ namespace Velrolia.CodyCross.Controller.Puzzle
 			// Any exit redraws the slot, clearing a power-up hover whatever is being dragged.
 			OnPowerUpExit();
 
-			var dragColor = eventData.pointerDrag;
+			var draggedObject = eventData.pointerDrag;
 
-			if (dragColor == null || dragColor.GetComponent<PowerUpController>() == null)
+			if (draggedObject == null || draggedObject.GetComponent<PowerUpController>() == null)
 			{
 				return;
 			}
@@ -222,9 +222,9 @@ namespace Velrolia.CodyCross.Controller.Puzzle
 
 		public void OnDrop(PointerEventData eventData)
 		{
-			var dragColor = eventData.pointerDrag;
+			var draggedObject = eventData.pointerDrag;
 
-			if (dragColor == null || dragColor.GetComponent<PowerUpController>() == null)
+			if (draggedObject == null || draggedObject.GetComponent<PowerUpController>() == null)
 			{
 				return;
 			}

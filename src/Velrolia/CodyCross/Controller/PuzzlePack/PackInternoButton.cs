@@ -15,7 +15,7 @@ namespace Velrolia.CodyCross.Controller.PuzzlePack
 	/// </summary>
 	public class PackInternoButton : MonoBehaviour
 	{
-		private PuzzlePackSceneController packCollectionController;
+		private PuzzlePackSceneController packSceneController;
 
 		[Header("Button States")]
 		[SerializeField]
@@ -50,7 +50,7 @@ namespace Velrolia.CodyCross.Controller.PuzzlePack
 
 		public void Init(PuzzlePackSceneController controller, Guid puzzleId, int puzzleIndex, int level, float progress, bool complete, bool shouldTry, bool unLocked)
 		{
-			packCollectionController = controller;
+			packSceneController = controller;
 			PuzzleGuid = puzzleId;
 			LevelLabel.text = level.ToString();
 			PuzzleIndex = puzzleIndex;
@@ -109,7 +109,7 @@ namespace Velrolia.CodyCross.Controller.PuzzlePack
 
 		public void OnClick()
 		{
-			packCollectionController.OnClickPuzzleButton(PuzzleGuid, PuzzleIndex, Locked);
+			packSceneController.OnClickPuzzleButton(PuzzleGuid, PuzzleIndex, Locked);
 		}
 
 		public void Hide()

@@ -118,8 +118,8 @@ namespace Velrolia.CodyCross.Controller.PuzzlePack
 					// shouldShowBadge, while collection rows pass false.
 					nowPlayingGORect.sizeDelta = new Vector2(nowPlayingGORect.sizeDelta.x, 188.4f);
 
-					PackScrollViewController packListController = nowPlayingGO.GetComponent<PackScrollViewController>();
-					packListController.Init(this, true, nowPlayingPacks, packProgressById);
+					PackScrollViewController nowPlayingScrollView = nowPlayingGO.GetComponent<PackScrollViewController>();
+					nowPlayingScrollView.Init(this, true, nowPlayingPacks, packProgressById);
 					nowPlayingGO.GetComponent<Velrolia.CodyCross.Util.UI.Scroll.ScrollRectNested>().SetParentScrollRect(MainScroll);
 					// Passing false for worldPositionStays keeps the size set above in the
 					// parent's local space.

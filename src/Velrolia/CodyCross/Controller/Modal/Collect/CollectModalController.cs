@@ -429,9 +429,9 @@ namespace Velrolia.CodyCross.Controller.Modal.Collect
             // Stops the endless spin so it does not fight the one-turn rotation below.
             SpinnerLoopSpin.Kill();
 
-            Sequence bgScaleSequence = DOTween.Sequence();    
-            bgScaleSequence.Append(Spinner.transform.Find("Content").transform.DOScale(0, 0.5f));
-                bgScaleSequence.AppendCallback(delegate()
+            Sequence contentScaleSequence = DOTween.Sequence();    
+            contentScaleSequence.Append(Spinner.transform.Find("Content").transform.DOScale(0, 0.5f));
+                contentScaleSequence.AppendCallback(delegate()
                 {
                     ShowDoubleDailyReward();
 
@@ -450,11 +450,11 @@ namespace Velrolia.CodyCross.Controller.Modal.Collect
                         BtnRefuseDoubleReward.gameObject.transform.DOScale(1f, 0.5f).SetEase(Ease.OutBack);
                     }
                 });
-            bgScaleSequence.Append(Spinner.transform.Find("Content").transform.DOScale(1, 0.5f));
+            contentScaleSequence.Append(Spinner.transform.Find("Content").transform.DOScale(1, 0.5f));
 
-            Sequence contentScaleSequence = DOTween.Sequence();
-            contentScaleSequence.Append(Spinner.transform.DOScale(0.6f, 0.5f).SetEase(Ease.OutQuint));
-            contentScaleSequence.Append(Spinner.transform.DOScale(1f, 0.5f).SetEase(Ease.InOutCubic));
+            Sequence spinnerPulseSequence = DOTween.Sequence();
+            spinnerPulseSequence.Append(Spinner.transform.DOScale(0.6f, 0.5f).SetEase(Ease.OutQuint));
+            spinnerPulseSequence.Append(Spinner.transform.DOScale(1f, 0.5f).SetEase(Ease.InOutCubic));
 
             Sequence rotateSequence = DOTween.Sequence();
             rotateSequence.Append(Spinner.transform.Find("SpinnerBackground").transform.DORotate(
@@ -468,8 +468,8 @@ namespace Velrolia.CodyCross.Controller.Modal.Collect
                 });
 
 
-            bgScaleSequence.Play();
             contentScaleSequence.Play();
+            spinnerPulseSequence.Play();
             rotateSequence.Play();
         }
 
