@@ -453,7 +453,7 @@ namespace Velrolia.CodyCross.Service
         /// </summary>
         internal static void CrashlyticsCrash(Exception e)
         {
-            string message = e.Message.ToString();
+            string message = e.Message;
             string stackTraceString = e.StackTrace.ToString();
 
             string[] colonSplit = message.Split(new char[] { ':' }, 2);
@@ -621,8 +621,7 @@ namespace Velrolia.CodyCross.Service
         internal static string StringPuzzleDetalhada(int numeroMundo, int numeroGrupo, int numeroFase)
         {
             const string formato = "M {0:D2} | G {1:D2} | F {2:D2}";
-            string result = string.Format(formato, numeroMundo, numeroGrupo, numeroFase);
-            return result;
+            return string.Format(formato, numeroMundo, numeroGrupo, numeroFase);
         }
 
         #endregion

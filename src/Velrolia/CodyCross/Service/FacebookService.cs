@@ -286,7 +286,7 @@ namespace Velrolia.CodyCross.Service {
                 {
                     AnalyticsService.CrashlyticsLog("[Facebook Service] Unable to find key (data or url) in dictionary.");
                     AnalyticsService.CrashlyticsLog("[Facebook Service]  - " + result.RawResult);
-                    AnalyticsService.CrashlyticsCrash("Facebook GetUserPicture request error", e.Message, e.StackTrace.ToString());
+                    AnalyticsService.CrashlyticsCrash("Facebook GetUserPicture request error", e.Message, e.StackTrace);
                 }
             });
         }

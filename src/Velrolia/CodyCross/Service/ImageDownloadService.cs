@@ -395,15 +395,11 @@ namespace Velrolia.CodyCross.Service
 
             yield return www.SendWebRequest();
 
-            string finalKey, finalError;
-
             // Only network errors are handled here. HTTP error responses fall through to the
             // Content-Type check.
             if (www.isNetworkError)
             {
-                finalKey = key;
-                finalError = www.error;
-                CallRememberedCallbacksForKey(finalKey, null, finalError);
+                CallRememberedCallbacksForKey(key, null, www.error);
             }
             else if (www.GetResponseHeader("Content-Type") != null && www.GetResponseHeader("Content-Type").StartsWith("image/"))
             {
@@ -453,9 +449,7 @@ namespace Velrolia.CodyCross.Service
             }
             else
             {
-                finalKey = key;
-                finalError = "Not of type image. Type: " + www.GetResponseHeader("Content-Type");
-                CallRememberedCallbacksForKey(finalKey, null, finalError);
+                CallRememberedCallbacksForKey(key, null, "Not of type image. Type: " + www.GetResponseHeader("Content-Type"));
             }
         }
 

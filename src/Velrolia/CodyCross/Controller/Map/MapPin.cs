@@ -176,8 +176,7 @@ namespace Velrolia.CodyCross.Controller.Map {
                 pinImage.sprite = FriendPinTexture;
             }
             
-            Color color = Color.white;
-            UserImage.color = color;
+            UserImage.color = Color.white;
             UserImage.sprite = sprite;
             UserImage.material = roundMaskMaterial;
             UserImage.enabled = true;

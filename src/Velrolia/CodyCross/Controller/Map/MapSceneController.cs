@@ -398,9 +398,7 @@ namespace Velrolia.CodyCross.Controller.Map
             {
                 mapFile = mapAsset.text;
                 var jsonObject = MiniJSON.Json.DeserializeObject(mapFile);
-                var json = new MapJson(jsonObject);
-
-                return json;
+                return new MapJson(jsonObject);
             }
             return null;
         }
@@ -811,8 +809,7 @@ namespace Velrolia.CodyCross.Controller.Map
             var request = Resources.LoadAsync(resource);
             yield return request;
 
-            GameObject prefab = (request.asset as GameObject);
-            onComplete(prefab);
+            onComplete(request.asset as GameObject);
         }
         #endregion
 
@@ -1097,8 +1094,7 @@ namespace Velrolia.CodyCross.Controller.Map
                 // creates no tile.
                 for (int i = 1; i < textura.names.Count; i++)
                 {
-                    var spritePath = textura.names[i];
-                    MainTexture = spritePath;
+                    MainTexture = textura.names[i];
                     CreateImageContinuation(firstSection, MainTexture, assetBundleCache);
                 }
 
@@ -1312,14 +1308,12 @@ namespace Velrolia.CodyCross.Controller.Map
                 {
                     if (lvlBtn.GroupIdx == startGroup)
                     {
-                        Vector2 pinPos = lvlBtn.pinPosition;
-                        startPos = pinPos;
+                        startPos = lvlBtn.pinPosition;
                         found++;
                     }
                     if (lvlBtn.GroupIdx == endGroup)
                     {
-                        Vector2 pinPos = lvlBtn.pinPosition;
-                        endPos = pinPos;
+                        endPos = lvlBtn.pinPosition;
                         found++;
                         endButton = lvlBtn;
                     }

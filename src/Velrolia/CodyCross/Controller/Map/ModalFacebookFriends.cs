@@ -153,8 +153,7 @@ namespace Velrolia.CodyCross.Controller.Map
 
             // The map content offset is divided by the canvas scale to turn its world position
             // into canvas units.
-            var tmp = pin.Button.pinPosition + MapContentHolder.position / canvas.localScale.x + pinOffset;
-            ModalTriangle.localPosition = tmp;
+            ModalTriangle.localPosition = pin.Button.pinPosition + MapContentHolder.position / canvas.localScale.x + pinOffset;
 
             float arrowCheck = 6;
             float holderWidth = ModalHolder.sizeDelta.x;

@@ -305,8 +305,7 @@ namespace Velrolia.CodyCross.Controller.Map
                 this.cells[idx].GetComponent<RectTransform>().Translate(Vector3.zero); // Force UI update
             }
 
-            IEnumerator result = this.ShowContent();
-            StartCoroutine(result);
+            StartCoroutine(this.ShowContent());
         }
 
         /// <summary>

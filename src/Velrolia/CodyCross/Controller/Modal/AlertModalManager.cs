@@ -333,8 +333,7 @@ namespace Velrolia.CodyCross.Controller.Modal
                     modal.Content.GetComponent<Content.ModalResetProgressContentController>().ResetButtonPressed = pointerDown;
                 });
 
-            var content = alert.Content;
-            var resetContent = content.GetComponent<Content.ModalResetProgressContentController>();
+            var resetContent = alert.Content.GetComponent<Content.ModalResetProgressContentController>();
             resetContent.SetAlertReference(alert);
             // The region returned by the content is reparented under the modal root, keeping its
             // world position, and placed as the first sibling so it draws behind the other

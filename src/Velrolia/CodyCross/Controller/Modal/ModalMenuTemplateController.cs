@@ -114,8 +114,7 @@ namespace Velrolia.CodyCross.Controller.Modal
 
             Opened = false;
 
-            var modal = Content.GetComponent<ModalMenuContentController>();
-            modal.Unload();
+            Content.GetComponent<ModalMenuContentController>().Unload();
 
             Container.DOMoveY(-Screen.height * SceneController.Current.GetCanvasScaleFactor(), 0.3f).SetEase(Ease.InBack, 0.5f);
             // The template and its content are destroyed only after the 0.3 s fade finishes.

@@ -378,7 +378,7 @@ AlertModalManager.Instance.ShowNoInternetModal(() => {}, null, ErrorCode.SETTING
 return;
 }
 
-CurrentPicker = GameObject.Instantiate(OptionPicker, this.transform.root, false) as PickerController;
+CurrentPicker = GameObject.Instantiate(OptionPicker, this.transform.root, false);
 
 var allCountriesOrdered = CountryService.List().OrderBy(c => c.Name);
 
@@ -400,7 +400,7 @@ public void PickLanguage(Text buttonText)
 {
 SoundManager.Instance.PlayClickSound();
 
-CurrentPicker = GameObject.Instantiate(OptionPicker, this.transform.root, false) as PickerController;
+CurrentPicker = GameObject.Instantiate(OptionPicker, this.transform.root, false);
 
 var languagesOrdered = LanguageService.List().OrderBy(l => l.Nome);
 
@@ -422,7 +422,7 @@ public void PickKeyboard()
 {
 SoundManager.Instance.PlayClickSound();
 
-CurrentPicker = GameObject.Instantiate(OptionPicker, this.transform.root, false) as PickerController;
+CurrentPicker = GameObject.Instantiate(OptionPicker, this.transform.root, false);
 
 string preferedLayout = PlayerService.GetDevice().PreferedKeyboardLayout;
 

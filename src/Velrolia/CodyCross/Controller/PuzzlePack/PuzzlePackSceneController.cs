@@ -154,7 +154,7 @@ namespace Velrolia.CodyCross.Controller.PuzzlePack {
 
                     //Configura cada botão das fases
                     for(int i = 0; i < puzzleCount; i++) {
-                        GameObject newPuzzleCell = (GameObject) Instantiate(buttonPrefab);
+                        GameObject newPuzzleCell = Instantiate(buttonPrefab);
 
                         Domain.Puzzle puzzle = PuzzleService.GetPuzzle(pack.Fases[i].Puzzle);
                         bool phaseIsUnlocked = player.IsSubscriber() || PackProgress.Comprado || pack.Fases[i].Free;

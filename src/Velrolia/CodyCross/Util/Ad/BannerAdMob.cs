@@ -60,9 +60,7 @@ namespace Velrolia.CodyCross.Util.Ad
         {
             Loading = true;
             
-            AdRequest.Builder LayoutParam = new AdRequest.Builder();
-            AdRequest AdRequest = LayoutParam.Build();
-            this.BannerView.LoadAd(AdRequest);
+            this.BannerView.LoadAd(new AdRequest.Builder().Build());
         }
 
         public override bool IsLoading()
