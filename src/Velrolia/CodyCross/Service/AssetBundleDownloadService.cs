@@ -81,8 +81,6 @@ namespace Velrolia.CodyCross.Service {
 							TouchCacheItem(diskCacheItem);
 							//Callback with the asset bundle.
 							if(callback != null) {
-								// The bundle is set on the cache item before the callback.
-								diskCacheItem.Bundle = assetBundle;
 								callback(diskCacheItem, error);
 							}
 						});
