@@ -15,6 +15,10 @@ namespace Game.Tests
 
 		public readonly string DataDir = Path.Combine(Path.GetTempPath(), "game-test-" + Guid.NewGuid().ToString("N"));
 		public string ServerUrl = Server.Value;
+		/// <summary>
+		/// The device's locale (LANG) when set; else this process's.
+		/// </summary>
+		public string Locale;
 
 		/// <summary>
 		/// Starts the game (on its first scene), carries out the commands, quits, and returns what it
@@ -31,6 +35,10 @@ namespace Game.Tests
 			};
 			start.Environment["GAME_DATA"] = DataDir;
 			start.Environment["GAME_SERVER"] = ServerUrl;
+			if (Locale != null)
+			{
+				start.Environment["LANG"] = Locale;
+			}
 			using (Process game = Process.Start(start))
 			{
 				var error = game.StandardError.ReadToEndAsync();

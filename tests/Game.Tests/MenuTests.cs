@@ -1,4 +1,5 @@
 using System;
+using System.Linq;
 using System.Text.RegularExpressions;
 using Xunit;
 
@@ -24,6 +25,22 @@ namespace Game.Tests
 				Assert.Contains("SoundToggle [Toggle] (off)", output);
 				Assert.Contains("MusicToggle [Toggle] (off)", output);
 				Assert.Contains("SkipToggle [Toggle] (on)", output);
+			}
+		}
+
+		[Fact]
+		public void TheHardModeChangeIsMadeByTheButtonLabelledYes()
+		{
+			// Hard mode is offered in English in the United Kingdom.
+			using (var run = new GameRun { Locale = "en_GB.UTF-8" })
+			{
+				run.Play(Consent);
+				string output = run.Play("wait 10", "call ModalMenuManager.LoadSettings", "wait 3", "tap HardModeToggle", "wait 2", "screen",
+					"call AlertModalController.OnBtn2Click", "wait 15", "call ModalMenuManager.LoadSettings", "wait 3", "screen");
+
+				Assert.Contains("Btn2Text \"Yes\"", output);
+				Assert.Contains("[Firebase] hard_mode_on", output);
+				Assert.Equal("on", Regex.Matches(output, @"HardModeToggle \[Toggle\] \((\w+)\)").Last().Groups[1].Value);
 			}
 		}
 

@@ -280,8 +280,8 @@ ChangeToggleValueWithoutListenerCall(HardModeToggle, OnHardModeChanged);
 modal.Hide();
 },
 showBtnClose: true,
-btn1Text: Localizable.GetTranslation("modal_confirmation_yes_button"),
-btn2Text: Localizable.GetTranslation("modal_confirmation_no_button"),
+btn1Text: Localizable.GetTranslation("modal_confirmation_no_button"),
+btn2Text: Localizable.GetTranslation("modal_confirmation_yes_button"),
 btn3Text: string.Empty,
 btn2Callback: modal => {
 modal.Hide();
