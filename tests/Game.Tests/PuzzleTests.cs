@@ -220,6 +220,29 @@ namespace Game.Tests
 		}
 
 		[Fact]
+		public void ARepeatedTapOnAMainAnswerSlotTogglesTheMainAnswerAndASolvedOneStaysSelected()
+		{
+			Puzzle puzzle = NewPuzzle(new Board());
+
+			// OPT's O tapped and OPT typed: the selection moves on to CAT's C, no main-answer slot.
+			// The same tap again toggles the main answer.
+			puzzle.SelecionarSlotComODedo(1, 0);
+			foreach (char c in "OPT") puzzle.Preencher(c.ToString());
+			Assert.Same(puzzle.Cifras[0], puzzle.CifraSelecionada);
+			puzzle.SelecionarSlotComODedo(1, 0);
+			Assert.True(puzzle.RespostaPrincipalSelecionada);
+
+			// A solves the main answer and the selection goes back to C; the toggle again, then a tap
+			// on CAT's solved A, with no main-answer slot left empty.
+			puzzle.Preencher("A");
+			puzzle.Preencher("A");
+			Assert.True(puzzle.RespostaPrincipalCorreta);
+			puzzle.SelecionarSlotComODedo(1, 0);
+			puzzle.SelecionarSlotComODedo(0, 1);
+			Assert.Equal((puzzle.Cifras[0].Slots[1], true), (puzzle.CifraSelecionada.SlotSelecionado, puzzle.RespostaPrincipalSelecionada));
+		}
+
+		[Fact]
 		public void WorldAndPuzzlesSavedThroughSessionAreReadBackThroughTheRepositories()
 		{
 			string dir = Path.Combine(Path.GetTempPath(), "puzzle-test-" + Guid.NewGuid().ToString("N"));

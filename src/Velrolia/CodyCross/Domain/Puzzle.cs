@@ -235,7 +235,7 @@ namespace Velrolia.CodyCross.Domain
                     {
                         if(cifraAtual.SlotSelecionado.Indice == indiceDoSlot || UltimoSlotComDedo == indiceDoSlot)
                         {
-                            if(cifraAtual.SlotSelecionado.RespostaPrincipal || CifraSelecionada.Slots[indiceDoSlot].RespostaPrincipal)
+                            if(cifraAtual.SlotSelecionado.RespostaPrincipal || this.Cifras[indiceDaCifra].Slots[indiceDoSlot].RespostaPrincipal)
                             {
                                 this.RespostaPrincipalSelecionada = !this.RespostaPrincipalSelecionada;
                                 UltimaCifraComDedo = indiceDaCifra;
@@ -257,9 +257,13 @@ namespace Velrolia.CodyCross.Domain
                 {
 
                     // Yields a Cifra index because main-answer slots line up with Cifras; -1 when
-                    // all are validated would fail on the next indexing.
-                    indiceDaCifra = PrimeiroSlotVazioDaRespostaPrincipal();
-                    indiceDoSlot = this.Cifras[indiceDaCifra].IndiceDaRespostaPrincipal;
+                    // all are validated, and the tapped slot then stays selected.
+                    int primeiroVazio = PrimeiroSlotVazioDaRespostaPrincipal();
+                    if (primeiroVazio != -1)
+                    {
+                        indiceDaCifra = primeiroVazio;
+                        indiceDoSlot = this.Cifras[indiceDaCifra].IndiceDaRespostaPrincipal;
+                    }
                 }
                 FazerSelecao(indiceDaCifra, indiceDoSlot);
             }
