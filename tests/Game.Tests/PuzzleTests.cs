@@ -232,8 +232,9 @@ namespace Game.Tests
 			puzzle.SelecionarSlotComODedo(1, 0);
 			Assert.True(puzzle.RespostaPrincipalSelecionada);
 
-			// A solves the main answer and the selection goes back to C; the toggle again, then a tap
-			// on CAT's solved A, with no main-answer slot left empty.
+			// The first A moves on to CAT's A, the second solves the main answer and the selection goes
+			// back to C. The same tap toggles again, then a tap on CAT's solved A, with no main-answer
+			// slot left empty.
 			puzzle.Preencher("A");
 			puzzle.Preencher("A");
 			Assert.True(puzzle.RespostaPrincipalCorreta);
